@@ -2006,7 +2006,7 @@ public class BattleManager : GeneralUIManager
             SetPlayerPanels();
             // During deployment the deploy sequence runs CheckAbility itself, so it is not started
             // twice.
-            if (!currentPhase.Equals(CombatPhase.PreDeployment))
+            if (!currentPhase.Equals(CombatPhase.Deploy))
                 StartCoroutine(CheckAbility(battleRepo.player.diamonst));
             // Releases any flow waiting for the player's replacement.
             diamonstReplacementInputSent = true;
@@ -2017,7 +2017,7 @@ public class BattleManager : GeneralUIManager
             ResetLogicBuffEnemy();
             RefreshGraphicBuffEnemy();
             SetEnemyPanels();
-            if (!currentPhase.Equals(CombatPhase.PreDeployment))
+            if (!currentPhase.Equals(CombatPhase.Deploy))
                 StartCoroutine(CheckAbility(battleRepo.enemy.diamonst));
         }
 

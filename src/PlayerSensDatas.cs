@@ -72,6 +72,15 @@ public class PlayerSensDatas : MonoBehaviour {
         EventManager.instance.AddFuncListener<SensibleData>(TopicNames.RequestLocalDefaultData.ToString(), () => {
             return localData;
         });
+        EventManager.instance.AddFuncPredListener<bool>(TopicNames.IsFirstBoot.ToString(), () => {
+            return localData.gameState.firstBootRegister;
+        });
+        // Registration ends the first boot: the chosen name and gender are kept.
+        EventManager.instance.AddListener<string, PlayerGender>(TopicNames.FirstBootCompleted.ToString(), (_playerName, _playerGender) => {
+            localData.playerName = _playerName;
+            localData.playerGender = _playerGender;
+            localData.gameState.firstBootRegister = false;
+        });
         EventManager.instance.AddFuncListener<System.Collections.Generic.List<MonsterData>>(TopicNames.AskingForCurrentTeam.ToString(), () => {
             return localData.currentTeam;
         });

@@ -99,7 +99,7 @@ public class PresceneBuildManager : GeneralUIManager
             });
             trainingDuelRepo.virtualRealityButton.onClick.AddListener(delegate
             {
-                CustomLibrary.SceneController.fightSceneToLoad = CustomLibrary.SceneNames.TrainingDuelVM;
+                SceneController.fightSceneToLoad = SceneNames.TrainingDuelVM;
             });
             trainingDuelRepo.virtualRealityButton.onClick.AddListener(delegate
             {

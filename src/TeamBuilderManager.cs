@@ -47,7 +47,7 @@ public class TeamBuilderManager : GeneralUIManager {
 			
 			UtilitiesGen.instance.DisableObjects(teamBuilderCharactersRepo.selectedMonster);
 			
-			if (EventManager.instance.InvokeFuncPred<PlayerGender>(TopicNames.ProfileGenderRequest.ToString()) == PlayerGender.James) {
+			if (EventManager.instance.InvokeFuncPred<PlayerGender>(TopicNames.ProfileGenderRequest.ToString()) == PlayerGender.Male) {
 				UtilitiesGen.instance.EnableObjects(teamBuilderCharactersRepo.james);
 				UtilitiesGen.instance.DisableObjects(teamBuilderCharactersRepo.lara);
 

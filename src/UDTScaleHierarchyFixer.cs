@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public class UDTScaleHierarchyFixer : MonoBehaviour
 {
-    public static UdtInstance udtType = UdtInstance.undefined;
+    public static UdtInstance udtType = UdtInstance.none;
 
     public Transform hierarchyParent;
     public GameObject playerMonster;

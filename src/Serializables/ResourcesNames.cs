@@ -1,0 +1,9 @@
+namespace Serializables
+{
+    /// <summary>
+    /// Holds no names yet; Enemy.cs and GestureManager.cs only alias it as Resources.
+    /// </summary>
+    public class ResourcesNames
+    {
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as its user does: the example's scenes, Preloading booted, the frame loop run by the
+/// example's input commands. Each start gets a fresh save folder.
+/// </summary>
+public static class GameRun
+{
+    public static string SaveFolder { get; private set; }
+
+    /// <summary>
+    /// Boots a new game; with _save, the save file holds it first. Runs until the main menu is up.
+    /// </summary>
+    public static void Start(SensibleData _save = null, bool _newFolder = true)
+    {
+        Host.Reset();
+        Vuforia.VuforiaHost.Reset();
+        if (_newFolder)
+        {
+            SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(SaveFolder);
+        }
+        Application.persistentDataPath = SaveFolder;
+        if (_save != null)
+            File.WriteAllText(Path.Combine(SaveFolder, "sensibleData.json"), JsonUtility.ToJson(_save));
+        Scenes.Register();
+        Host.Boot(0);
+        Host.RunFor(2f);
+    }
+
+    /// <summary>
+    /// A returning player's save: registered, tutorials done, the first three box monsters in the team.
+    /// </summary>
+    public static SensibleData Returning(string _name = "Ada", PlayerGender _gender = PlayerGender.Female)
+    {
+        SensibleData data = JsonUtility.FromJson<SensibleData>(
+            File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "newplayer.json")));
+        data.playerName = _name;
+        data.playerGender = _gender;
+        data.gameState.firstBootRegister = false;
+        data.gameState.firstBootTutorial = false;
+        data.gameState.firstTimeAR = false;
+        for (int i = 0; i < 3; i++)
+            data.currentTeam[i] = data.boxes[0].slotNumber[i];
+        return data;
+    }
+
+    /// <summary>
+    /// Runs input commands as the example reads them.
+    /// </summary>
+    public static void Input(params string[] _lines)
+    {
+        foreach (string line in _lines)
+            Program.Run(line);
+    }
+
+    public static T Get<T>(string _path) where T : Component
+    {
+        GameObject go = Host.Find(_path);
+        Assert.True(go != null, "no object " + _path);
+        return go.GetComponent<T>();
+    }
+
+    public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+    public static PlayerSensDatas Player => GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerSensDatas>();
+}
