@@ -148,7 +148,6 @@ public static partial class Scenes
             credits.closedPanelTarget.transform.localPosition = new Vector3(0, -2000, 0);
             credits.creditsPanel = Obj("creditsPanel", c);
             credits.creditsPanel.transform.localPosition = credits.closedPanelTarget.transform.localPosition;
-            Txt(credits.creditsPanel.transform, "text", "Made by the team. Thanks for playing!");
             credits.exitButton = Btn(credits.creditsPanel.transform, "exitButton");
         }
         return manager;

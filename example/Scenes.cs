@@ -20,15 +20,15 @@ public static partial class Scenes
         Host.ClearScenes();
         Host.AddScene(SceneNames.Preloading.ToString(), Preloading);
         Host.AddScene(SceneNames.MainMenu.ToString(), MainMenu);
-        Host.AddScene(SceneNames.TeamBuilder.ToString(), () => { });
-        Host.AddScene(SceneNames.DiamonstCare.ToString(), () => { });
-        Host.AddScene(SceneNames.TrainingDuelAR.ToString(), () => { });
-        Host.AddScene(SceneNames.TrainingDuelVM.ToString(), () => { });
+        Host.AddScene(SceneNames.TeamBuilder.ToString(), TeamBuilder);
+        Host.AddScene(SceneNames.DiamonstCare.ToString(), DiamonstCare);
+        Host.AddScene(SceneNames.TrainingDuelAR.ToString(), TrainingDuelAR);
+        Host.AddScene(SceneNames.TrainingDuelVM.ToString(), TrainingDuelVM);
         Host.AddScene(SceneNames.TrainingDuelPM.ToString(), () => { });
         Host.AddScene(SceneNames.Credits.ToString(), () => { });
-        Host.AddScene(SceneNames.Loading.ToString(), () => { });
+        Host.AddScene(SceneNames.Loading.ToString(), Loading);
         Host.AddScene(SceneNames.BlackScene.ToString(), () => { });
-        Host.AddScene(SceneNames.DiamonstCareVM.ToString(), () => { });
+        Host.AddScene(SceneNames.DiamonstCareVM.ToString(), DiamonstCareVM);
     }
     #endregion
 
