@@ -27,7 +27,7 @@ public static partial class Scenes
         Host.AddScene(SceneNames.TrainingDuelPM.ToString(), () => { });
         Host.AddScene(SceneNames.Credits.ToString(), () => { });
         Host.AddScene(SceneNames.Loading.ToString(), Loading);
-        Host.AddScene(SceneNames.BlackScene.ToString(), () => { });
+        Host.AddScene(SceneNames.BlackScene.ToString(), BlackScene);
         Host.AddScene(SceneNames.DiamonstCareVM.ToString(), DiamonstCareVM);
     }
     #endregion
@@ -49,13 +49,15 @@ public static partial class Scenes
             move.moveRepoData = m;
             return move;
         });
+        GameObject hitParticle = Host.MakeAsset(new GameObject("HitParticle"));
+        hitParticle.AddComponent<ParticleSystem>();
         globalRepo.allMonster = Array.ConvertAll(Items<MonsterData>("monsters"), m =>
         {
             MonsterScriptable monster = ScriptableObject.CreateInstance<MonsterScriptable>();
             monster.name = m.monsterName.ToString();
             monster.monsterRepoData = m;
             monster.myPortrait = Blank(m.monsterName + "Portrait");
-            monster.myModel = Model(m, globalRepo.allMoves);
+            monster.myModel = Model(m, globalRepo.allMoves, hitParticle);
             monster.myAudioClip = Clip(m.monsterName + "Cry", 2f);
             return monster;
         });
@@ -103,6 +105,16 @@ public static partial class Scenes
     }
     #endregion
 
+    #region BLACK SCENE
+    /// <summary>
+    /// Never loaded by the game; it holds the duel restart, which loads Loading on top at its start.
+    /// </summary>
+    static void BlackScene()
+    {
+        Obj("RestartDuelFix").AddComponent<RestartDuelFix>();
+    }
+    #endregion
+
     #region DATA
     [Serializable]
     class ItemList<T>
@@ -142,8 +154,9 @@ public static partial class Scenes
     /// <summary>
     /// A monster's model: tagged Diamonst, an Animator whose controller lists Idle, Death, Dodge, Damage,
     /// one state per move and the care states, a skinned body and a mesh base. Kept as an asset.
+    /// Each move clip fires the hit particle on the opponent halfway through (AnimationEvents).
     /// </summary>
-    static GameObject Model(MonsterData _monster, MoveScriptable[] _moves)
+    static GameObject Model(MonsterData _monster, MoveScriptable[] _moves, GameObject _particle)
     {
         GameObject model = new GameObject(_monster.monsterName.ToString());
         model.tag = "Diamonst";
@@ -154,6 +167,12 @@ public static partial class Scenes
         Animator animator = model.AddComponent<Animator>();
         animator.runtimeAnimatorController = Controller(states.ToArray());
         animator.Play("Idle");
+        foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
+            if (Array.Exists(_monster.generalData.moves, m => _moves[(int)m.move].moveRepoData.moveName == clip.name))
+                clip.AddEvent(new AnimationEvent { time = 0.5f, intParameter = 2, stringParameter = clip.name, objectReferenceParameter = _particle });
+        AnimationEvents animationEvents = model.AddComponent<AnimationEvents>();
+        animationEvents.targetOnMyself = model.transform;
+        animationEvents.offsetForEnemy = new Vector3(0, 0, 2);
         Obj("orientamento", model.transform);
         Obj("Body", model.transform).AddComponent<SkinnedMeshRenderer>();
         Obj("Base", model.transform).AddComponent<MeshRenderer>();

@@ -80,9 +80,11 @@ namespace UnityEngine
             return took;
         }
 
-        /// <summary>Presses mouse button 0 / touch 0 at a screen point (Down and touch Began next frame).</summary>
-        public static void PointerDown(Vector3 screenPos)
+        /// <summary>Presses mouse button 0 / touch 0 at a screen point (Down and touch Began next frame); another
+        /// button (1 right, 2 middle) is the mouse's alone, until the next press.</summary>
+        public static void PointerDown(Vector3 screenPos, int button = 0)
         {
+            Input.button = button;
             Input.pointer = screenPos;
             Input.held = true;
             Input.pendingDown = true;

@@ -14,12 +14,14 @@ namespace UnityEngine
 
     /// <summary>
     /// The pointer and accelerometer state the host sets (Host.PointerDown/Move/Up, Host.acceleration), read
-    /// once a frame. The pointer is mouse button 0 and touch 0; presses and releases show for one frame.
+    /// once a frame. The pointer is mouse button 0 and touch 0 (or, pressed as another button, a mouse
+    /// button alone, without a touch); presses and releases show for one frame.
     /// </summary>
     public static class Input
     {
         internal static Vector3 pointer;
         internal static bool held, pendingDown, pendingUp;
+        internal static int button;
         static bool s_Down, s_Up, s_First = true;
         static Vector3 s_Mouse, s_Delta;
         static Touch[] s_Touches = new Touch[0];
@@ -33,7 +35,7 @@ namespace UnityEngine
             s_Down = pendingDown;
             s_Up = pendingUp;
             pendingDown = pendingUp = false;
-            if (s_Down || s_Up || held)
+            if (button == 0 && (s_Down || s_Up || held))
             {
                 TouchPhase phase = s_Down ? TouchPhase.Began
                     : s_Up ? TouchPhase.Ended
@@ -48,14 +50,15 @@ namespace UnityEngine
         {
             pointer = s_Mouse = s_Delta = Vector3.zero;
             held = pendingDown = pendingUp = s_Down = s_Up = false;
+            button = 0;
             s_First = true;
             s_Touches = new Touch[0];
         }
 
         public static Vector3 mousePosition { get { return s_Mouse; } }
-        public static bool GetMouseButton(int button) { return button == 0 && (held || s_Down); }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && s_Down; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && s_Up; }
+        public static bool GetMouseButton(int button) { return button == Input.button && (held || s_Down); }
+        public static bool GetMouseButtonDown(int button) { return button == Input.button && s_Down; }
+        public static bool GetMouseButtonUp(int button) { return button == Input.button && s_Up; }
 
         public static int touchCount { get { return s_Touches.Length; } }
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
