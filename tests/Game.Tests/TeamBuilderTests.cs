@@ -263,6 +263,7 @@ public class TeamBuilderTests
     {
         SensibleData save = GameRun.Returning();
         save.currentTeam[0].instanceData.currentHP = 40;
+        save.currentTeam[1].instanceData.currentHP = 80;
         OpenTeamBuilder(save);
         GameRun.Input("click " + Recharge + "diamonstRechargeButton", "wait 0.1");
         Assert.Equal(800, Data.diamonstRechargePoints);
@@ -291,9 +292,7 @@ public class TeamBuilderTests
         Assert.Equal(1f, Alpha("Canvas/KimberlyModule"));
 
         // A new spend restarts the countdown from that moment.
-        GameRun.Input("click " + Team + "1", "wait 0.2");
-        Data.currentTeam[1].instanceData.currentHP = 80;
-        GameRun.Input("click " + Recharge + "diamonstRechargeButton", "wait 0.2");
+        GameRun.Input("click " + Team + "1", "wait 0.2", "click " + Recharge + "diamonstRechargeButton", "wait 0.2");
         Assert.Equal(900, Data.diamonstRechargePoints);
         Assert.Equal("02:00", Text(Recharge + "timeToNextRecharge"));
     }
