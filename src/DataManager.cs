@@ -42,8 +42,16 @@ public class DataManager : MonoBehaviour
         if (!File.Exists(SavePath))
             return;
         SensibleData savedData = JsonUtility.FromJson<SensibleData>(File.ReadAllText(SavePath));
-        if (savedData != null)
-            EventManager.instance.Invoke<SensibleData>(TopicNames.UpdateLocalData.ToString(), savedData);
+        if (savedData == null)
+            return;
+        EventManager.instance.Invoke<SensibleData>(TopicNames.UpdateLocalData.ToString(), savedData);
+        // A save made after the team builder tutorial starts the recharge timer, as the tutorial's
+        // end does (the access time is not saved, so it counts from now).
+        if (!savedData.gameState.firstBootTutorial)
+        {
+            EventManager.instance.Invoke(TopicNames.RegisterDateTimeInitializationRequest.ToString());
+            EventManager.instance.Invoke(TopicNames.TimeCoroutineRequest.ToString());
+        }
     }
 
     void SaveLocalData()

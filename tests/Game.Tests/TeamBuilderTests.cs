@@ -256,7 +256,7 @@ public class TeamBuilderTests
 
     /// <summary>
     /// The timer runs on wall-clock time from accessDateTime, which the test sets back instead of waiting.
-    /// It is started as the tutorial's end starts it: the access time is registered, then the timer.
+    /// The saved game started it at load, as the tutorial's end does.
     /// </summary>
     [Fact]
     public void TheCountdownShowsMinutesAndSecondsAndAfterTwoMinutesThePoolRefills()
@@ -267,8 +267,6 @@ public class TeamBuilderTests
         OpenTeamBuilder(save);
         GameRun.Input("click " + Recharge + "diamonstRechargeButton", "wait 0.1");
         Assert.Equal(800, Data.diamonstRechargePoints);
-        EventManager.instance.Invoke(TopicNames.RegisterDateTimeInitializationRequest.ToString());
-        EventManager.instance.Invoke(TopicNames.TimeCoroutineRequest.ToString());
 
         Data.accessDateTime = DateTime.Now.AddSeconds(-15.5);
         GameRun.Input("wait 0.1");
