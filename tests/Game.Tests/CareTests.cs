@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -9,7 +10,7 @@ using Xunit;
 public class CareTests
 {
     const string Options = "Canvas/menuModuleCanvRef/OptionsModule/scrollRect/";
-    const string Strip = "Canvas/TeamModule/scrollRect/teamPanelCanvasGroup/";
+    const string Strip = "TeamModule/scrollRect/teamPanelCanvasGroup/";
 
     /// <summary>
     /// A returning player whose team is the box monsters at _team, from the main menu into a care mode
@@ -37,6 +38,54 @@ public class CareTests
 
     static void Tap(string _path) => GameRun.Input("press " + _path, "release");
 
+    #region AR CARE
+    const string Prescene = "Canvas/mainCanvasGroup/TrainingDuelRepo/";
+    const string ArModel = "Characters(UDTFight)/playerMonster/";
+
+    [Fact]
+    public void ArCareShowsTheLeaderOnTheCapturedTargetAndCaresForIt()
+    {
+        EnterCare(1, 3, 0, 1);
+        Assert.Equal("DiamonstCare", GameRun.Scene);
+        Button mainMenu = GameRun.Get<Button>(Prescene + "mainMenuButton");
+        CanvasGroup quality = GameRun.Get<CanvasGroup>(Prescene + "qualityPanelCanvasGroup");
+        for (int i = 0; i < 200 && quality.alpha == 0f; i++)
+            Host.Frame();
+        Assert.NotEqual(0f, quality.alpha);
+        GameRun.Input("wait 0.9");
+        Assert.False(mainMenu.interactable);
+        GameRun.Input("wait 0.2");
+        Assert.True(mainMenu.interactable);
+
+        GameRun.Input("quality medium", "tilt 0.05 0.05 -0.95", "wait 2.1");
+        CanvasGroup careUi = GameRun.Get<CanvasGroup>("Canvas/mainCanvasGroup/careCanvasGroup");
+        Assert.Equal(0f, GameRun.Get<CanvasGroup>(Prescene.TrimEnd('/')).alpha);
+        GameRun.Input("wait 0.3");
+        Assert.Equal(1f, careUi.alpha);
+        Assert.Null(Host.Find(ArModel + "Kitsu"));
+        GameRun.Input("wait 0.2");
+        GameObject kitsu = Host.Find(ArModel + "Kitsu");
+        Assert.NotNull(kitsu);
+        Assert.Equal(Vector3.one, kitsu.transform.localScale);
+        Assert.NotNull(kitsu.GetComponent<Carable>());
+        Assert.NotNull(kitsu.GetComponent<BoxCollider>());
+        Assert.Null(kitsu.GetComponent<Rotatable>());
+
+        foreach (string care in new[] { "Feste", "Fusa", "Saltelli", "Feste" })
+        {
+            GameRun.Input("wait 1.2");
+            Tap(ArModel + "Kitsu");
+            Assert.Equal(care, State(kitsu));
+        }
+
+        GameRun.Input("click Canvas/mainCanvasGroup/careCanvasGroup/" + Strip + "diamonsts2/infoPanel/hitbox", "wait 0.5",
+            "click Canvas/mainCanvasGroup/careCanvasGroup/" + Strip + "diamonsts2/replacePanel/yesHitbox", "wait 0.2");
+        Assert.Null(Host.Find(ArModel + "Kitsu"));
+        Assert.NotNull(Host.Find(ArModel + "Kurokage"));
+        Assert.Empty(Host.exceptions);
+    }
+    #endregion
+
     #region SCREEN CARE
     [Fact]
     public void ScreenCarePlacesTheLeaderSpinsAndCaresForItAndSwitchesMonster()
@@ -62,15 +111,29 @@ public class CareTests
         Tap("DiamonstCareRepo/player/Kitsu");
         Assert.Equal("Fusa", State(kitsu));
 
-        GameRun.Input("click " + Strip + "diamonsts1/infoPanel/hitbox", "wait 0.5", "click " + Strip + "diamonsts1/replacePanel/yesHitbox");
-        Assert.False(GameRun.Get<CanvasGroup>(Strip.TrimEnd('/')).blocksRaycasts);
+        GameRun.Input("click Canvas/" + Strip + "diamonsts1/infoPanel/hitbox", "wait 0.5", "click Canvas/" + Strip + "diamonsts1/replacePanel/yesHitbox");
+        Assert.False(GameRun.Get<CanvasGroup>("Canvas/" + Strip.TrimEnd('/')).blocksRaycasts);
         GameRun.Input("wait 1.1");
-        Assert.True(GameRun.Get<CanvasGroup>(Strip.TrimEnd('/')).blocksRaycasts);
+        Assert.True(GameRun.Get<CanvasGroup>("Canvas/" + Strip.TrimEnd('/')).blocksRaycasts);
         Assert.Null(Host.Find("DiamonstCareRepo/player/Kitsu"));
         GameObject magmageddon = Host.Find("DiamonstCareRepo/player/Magmageddon");
         Assert.NotNull(magmageddon);
         Tap("DiamonstCareRepo/player/Magmageddon");
         Assert.Equal(MoveName(0, 0), State(magmageddon));
+        Assert.Empty(Host.exceptions);
+    }
+
+    [Fact]
+    public void AnotherMonsterPlaysItsFourMovesInTurnAndWraps()
+    {
+        EnterCare(0, 0, 1);
+        GameObject magmageddon = Host.Find("DiamonstCareRepo/player/Magmageddon");
+        foreach (int move in new[] { 0, 1, 2, 3, 0 })
+        {
+            Tap("DiamonstCareRepo/player/Magmageddon");
+            Assert.Equal(MoveName(0, move), State(magmageddon));
+            GameRun.Input("wait 1.1");
+        }
         Assert.Empty(Host.exceptions);
     }
     #endregion
