@@ -11,8 +11,36 @@ using Vuforia;
 public static partial class Scenes
 {
     #region TRAINING DUEL AR
+    /// <summary>
+    /// The duel on a photographed target: the FightManager (its fight canvas is the duel UI) before
+    /// the prescene capture, the duel UI on the AR path (its anchors come from the built target), the
+    /// trainer, the team strip (substitutes), the options module with the restart-duel and
+    /// new-target buttons, and the guide.
+    /// </summary>
     static void TrainingDuelAR()
     {
+        Transform canvas = Canvas("Canvas");
+        CanvasGroup mainCanvasGroup = Group(canvas, "mainCanvasGroup");
+        Transform main = mainCanvasGroup.transform;
+
+        BattleManager battle = Battle(canvas, true);
+        CanvasGroup battleUi = battle.gameObject.AddComponent<CanvasGroup>();
+        battleUi.alpha = 0f;
+        battleUi.interactable = battleUi.blocksRaycasts = false;
+        MainCanvasGroup(battle, mainCanvasGroup);
+        BattleRepo repo = battle.battleRepo;
+        repo.enemyCharacter = Obj("enemyCharacter");
+
+        FightManagerRepo fightRepo = ArFightManager(battleUi);
+        ArCapture capture = ArCaptureParts(canvas, mainCanvasGroup, true);
+        fightRepo.preSceneCanvasGroup = capture.repo.canvasGroup;
+        repo.magicArTrick = capture.repo.magicArTrick;
+
+        Team(main, true);
+        OptionsModuleManager options = Options(main, false, true, true);
+        MainCanvasGroup(options, mainCanvasGroup);
+        repo.optionModule = options.canvasGroup;
+        Guide(canvas);
     }
     #endregion
 
@@ -30,15 +58,15 @@ public static partial class Scenes
 
     /// <summary>
     /// The FightManager and its repo, made first so that its Awake (and its UiInitialization listener)
-    /// comes before PresceneBuildManager's. Its fight canvas is a hidden group under _parent.
+    /// comes before PresceneBuildManager's, with the fight canvas it shows after the capture.
     /// </summary>
-    static FightManagerRepo ArFightManager(Transform _parent, string _fightCanvasName)
+    static FightManagerRepo ArFightManager(CanvasGroup _fightCanvasGroup)
     {
         GameObject go = Obj("FightManager");
         FightManager manager = go.AddComponent<FightManager>();
         FightManagerRepo repo = go.AddComponent<FightManagerRepo>();
         manager.fightManagerRepo = repo;
-        repo.fightCanvasGroup = Group(_parent, _fightCanvasName, false);
+        repo.fightCanvasGroup = _fightCanvasGroup;
         return repo;
     }
 
@@ -66,6 +94,8 @@ public static partial class Scenes
         mesh.AddComponent<TurnOffBehaviour>();
         GameObject characters = Obj("Characters", template.transform);
         UDTScaleHierarchyFixer fixer = characters.AddComponent<UDTScaleHierarchyFixer>();
+        // The anchors move here, out of the target's own scale, but stay on the tracked target.
+        fixer.hierarchyParent = Obj("content", template.transform).transform;
         fixer.playerMonster = Obj("playerMonster", characters.transform);
         fixer.playerMonster.transform.localPosition = new Vector3(0, 0, -1.5f);
         fixer.playerMonsterPos = fixer.playerMonster.transform.localPosition;

@@ -17,7 +17,7 @@ public static partial class Scenes
         CanvasGroup mainCanvasGroup = Group(canvas, "mainCanvasGroup");
         Transform main = mainCanvasGroup.transform;
 
-        FightManagerRepo fightRepo = ArFightManager(main, "careCanvasGroup");
+        FightManagerRepo fightRepo = ArFightManager(Group(main, "careCanvasGroup", false));
         ArCapture capture = ArCaptureParts(canvas, mainCanvasGroup, false);
         fightRepo.preSceneCanvasGroup = capture.repo.canvasGroup;
         capture.repo.mainMenuButton.interactable = false;

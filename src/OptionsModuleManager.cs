@@ -490,6 +490,8 @@ public class OptionsModuleManager : TapOnScrollViewBase
         // Starts non-interactable, as in screen mode; it is enabled later when a marker is
         // scanned.
         optionsModuleRepo.menuModuleClass.restartDuelBtn.interactable = false;
+        EventManager.instance.AddListener(TopicNames.FightRequest.ToString(),
+            () => optionsModuleRepo.menuModuleClass.restartDuelBtn.interactable = true);
         // -------------------------------------- //
     }
 

@@ -22,6 +22,7 @@ public class CareTests
         for (int i = 0; i < _team.Length; i++)
             save.currentTeam[i] = save.boxes[0].slotNumber[_team[i]];
         UDTScaleHierarchyFixer.udtType = UdtInstance.none;
+        EventManager.instance = new EventManager();
         GameRun.Start(save);
         GameRun.Input("wait 1", "click " + Options + "menuModuleClass/diamonstCareBtn", "wait 0.5",
             "click " + Options + "gameModuleClass/gameModes" + _mode + "/modeBtn", "wait 1.5");
@@ -40,7 +41,7 @@ public class CareTests
 
     #region AR CARE
     const string Prescene = "Canvas/mainCanvasGroup/TrainingDuelRepo/";
-    const string ArModel = "Characters(UDTFight)/playerMonster/";
+    const string ArModel = "UserDefinedTarget-1/content/Characters(UDTFight)/playerMonster/";
 
     [Fact]
     public void ArCareShowsTheLeaderOnTheCapturedTargetAndCaresForIt()
