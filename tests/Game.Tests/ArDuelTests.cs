@@ -26,9 +26,6 @@ public class ArDuelTests
     {
         SensibleData save = _save ?? GameRun.Returning();
         save.gameState.firstTimeAR = _firstTime;
-        // A fresh start: the statics of an earlier run go (the topic bus keeps capture-free listeners).
-        UDTScaleHierarchyFixer.udtType = UdtInstance.none;
-        EventManager.instance = new EventManager();
         GameRun.Start(save);
         Random.InitState(3);
         GameRun.Input("wait 1", "click " + Menu + "menuModuleClass/trainingDuelBtn", "wait 0.5",

@@ -21,8 +21,6 @@ public class CareTests
         SensibleData save = GameRun.Returning();
         for (int i = 0; i < _team.Length; i++)
             save.currentTeam[i] = save.boxes[0].slotNumber[_team[i]];
-        UDTScaleHierarchyFixer.udtType = UdtInstance.none;
-        EventManager.instance = new EventManager();
         GameRun.Start(save);
         GameRun.Input("wait 1", "click " + Options + "menuModuleClass/diamonstCareBtn", "wait 0.5",
             "click " + Options + "gameModuleClass/gameModes" + _mode + "/modeBtn", "wait 1.5");

@@ -20,6 +20,9 @@ public static class GameRun
     {
         Host.Reset();
         Vuforia.VuforiaHost.Reset();
+        // A new run of the program: the game's statics start afresh (the topic bus keeps capture-free listeners).
+        EventManager.instance = new EventManager();
+        UDTScaleHierarchyFixer.udtType = UdtInstance.none;
         if (_newFolder)
         {
             SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
