@@ -54,20 +54,34 @@ public class DuelTests
         _repo.uIButtons.globalPanel.alpha == 1f && _repo.uIButtons.globalPanel.interactable;
 
     /// <summary>
-    /// Confirms the move (or a skip) and runs the turn until the next choice.
+    /// Confirms the move (or a skip), runs the input lines (a gesture), then the turn until the next
+    /// choice; returns the attack line's messages in the order they showed.
     /// </summary>
-    static void Turn(BattleRepo _repo, int _move = -1)
+    static List<string> Turn(BattleRepo _repo, int _move = -1, params string[] _input)
     {
         if (_move >= 0)
             GameRun.Input("click " + Moves + _move);
         GameRun.Input("click " + Central);
-        Until(() => Choosing(_repo), 60f);
+        GameRun.Input(_input);
+        List<string> said = new List<string>();
+        Until(() => Choosing(_repo), 60f, () => Said(_repo, said));
+        return said;
     }
 
-    static void Until(Func<bool> _condition, float _seconds)
+    static void Said(BattleRepo _repo, List<string> _said)
+    {
+        string line = _repo.bottomPanelAttack.text;
+        if (_repo.bottomPanelAttack.transform.parent.GetComponent<CanvasGroup>().alpha > 0f && (_said.Count == 0 || _said[_said.Count - 1] != line))
+            _said.Add(line);
+    }
+
+    static void Until(Func<bool> _condition, float _seconds, Action _eachFrame = null)
     {
         for (float t = 0; t < _seconds && !_condition(); t += Host.frameStep)
+        {
             Host.Frame();
+            _eachFrame?.Invoke();
+        }
         Assert.True(_condition(), "timed out");
         Assert.Empty(Host.exceptions);
     }
@@ -116,6 +130,16 @@ public class DuelTests
     {
         Stat(m, "speed", 200);
         Stat(m, "accuracy", 300);
+        _tweak?.Invoke(m);
+    });
+
+    /// <summary>
+    /// A monster of 30000 HP that hits first and never misses.
+    /// </summary>
+    static MonsterData Huge(MonsterNames _name, Action<MonsterData> _tweak = null) => Sure(_name, m =>
+    {
+        Stat(m, "totalHP", 30000);
+        m.instanceData.currentHP = 30000;
         _tweak?.Invoke(m);
     });
     #endregion
@@ -222,6 +246,302 @@ public class DuelTests
         Assert.Same(GameRun.Player.localData.currentTeam[2], repo.player.diamonst.data);
         Assert.Equal("Thunderbolt", Text(Moves + "0/name"));
         Assert.False(strip.diamonsts[2].infoPanel.hitbox.interactable);
+    }
+    #endregion
+
+    #region RULES
+    [Fact]
+    public void TheFasterSideDeploysAndActsFirst()
+    {
+        ToLoading(Save(Sure(MonsterNames.Kurokage)), 1);
+        Foes(Monster(MonsterNames.Bulkrab));
+        Until(() => GameRun.Scene == "TrainingDuelVM", 15f);
+        BattleRepo repo = Repo;
+        Until(() => repo.player.diamonstSpace.GetComponentInChildren<Monster>() != null, 10f);
+        Assert.Null(repo.enemy.diamonstSpace.GetComponentInChildren<Monster>());
+        Until(() => Choosing(repo), 20f);
+        List<string> said = Turn(repo, 0);
+        Assert.StartsWith("Ada: KUROKAGE, use SONICPUNCH!", said[0]);
+        Assert.Contains(said, line => line.StartsWith("James: BULKRAB") || line.StartsWith("BULKRAB"));
+
+        ToLoading(Save(Monster(MonsterNames.Kurokage, m => Stat(m, "speed", 1))), 1);
+        Foes(Monster(MonsterNames.Bulkrab));
+        Until(() => GameRun.Scene == "TrainingDuelVM", 15f);
+        repo = Repo;
+        Until(() => repo.enemy.diamonstSpace.GetComponentInChildren<Monster>() != null, 10f);
+        Assert.Null(repo.player.diamonstSpace.GetComponentInChildren<Monster>());
+        Until(() => Choosing(repo), 20f);
+        said = Turn(repo, 0);
+        Assert.DoesNotContain("Ada", said[0]);
+        Assert.Contains(said, line => line.StartsWith("Ada: KUROKAGE"));
+    }
+
+    [Fact]
+    public void DamageFollowsAttackDefenceEffectivenessAndCrit()
+    {
+        ToLoading(Save(Sure(MonsterNames.Bulkrab, m =>
+        {
+            Stat(m, "elementalAttack", 100);
+            Stat(m, "totalMana", 200);
+            m.instanceData.ability = Ability.Immunity;
+        })), 3);
+        Foes(Monster(MonsterNames.Magmageddon, m =>
+        {
+            Stat(m, "elementalDefense", 50);
+            Stat(m, "totalHP", 5000);
+            Stat(m, "accuracy", 300);
+            m.instanceData.ability = Ability.Immunity;
+        }));
+        BattleRepo repo = ToChoice();
+        BattleRepo.DamageFeedback onFoe = repo.generalUI.damageOnEnemy;
+        int hp = 5000, crits = 0, plain = 0;
+        for (int turn = 0; turn < 5; turn++)
+        {
+            bool crit = false;
+            GameRun.Input("click " + Moves + "1", "click " + Central);
+            Until(() => Choosing(repo), 60f, () => crit |= onFoe.critHitPanel.alpha > 0f);
+            int damage = int.Parse(onFoe.damageValue.text.Trim());
+            // 100 attack × 55 damage × 2 (water on fire) / (2 × 50 defence) = 110, × 1.5 on a crit, ± 3.
+            Assert.InRange(damage, crit ? 162 : 107, crit ? 168 : 113);
+            Assert.Equal("Powerful", onFoe.weakOrPowerfulAttack.text);
+            Assert.True(onFoe.secondLine.activeSelf);
+            hp -= damage;
+            Assert.Equal(hp, repo.enemy.diamonst.data.instanceData.currentHP);
+            Assert.Equal("Weak", repo.generalUI.damageOnPlayer.weakOrPowerfulAttack.text);
+            if (crit) crits++;
+            else plain++;
+        }
+        Assert.True(crits > 0 && plain > 0);
+
+        Turn(repo, 3);
+        Assert.False(onFoe.secondLine.activeSelf);
+        Assert.Equal(string.Empty, onFoe.weakOrPowerfulAttack.text);
+    }
+
+    [Fact]
+    public void AnElusiveTargetDodgesAndTheMoveStillCostsMana()
+    {
+        ToLoading(Save(Monster(MonsterNames.Kurokage, m => Stat(m, "elusivity", 1000))), 4);
+        Foes(Monster(MonsterNames.Bulkrab, m => Stat(m, "elusivity", 1000)));
+        BattleRepo repo = ToChoice();
+        repo.settings.enemyAI.intelligence = 100;
+        bool playerDodged = false, foeDodged = false;
+        GameRun.Input("click " + Moves + "0", "click " + Central);
+        Until(() => Choosing(repo), 60f, () =>
+        {
+            playerDodged |= repo.generalUI.playerDodgedPanel.alpha > 0f;
+            foeDodged |= repo.generalUI.enemyDodgedPanel.alpha > 0f;
+        });
+        Assert.True(foeDodged && playerDodged);
+        Assert.Equal(250, repo.enemy.diamonst.data.instanceData.currentHP);
+        Assert.Equal(180, repo.player.diamonst.data.instanceData.currentHP);
+        Assert.Equal(70 - 15 + 10, repo.player.diamonst.data.instanceData.currentMana);
+        Assert.Equal(75 - 30 + 10, repo.enemy.diamonst.data.instanceData.currentMana);
+    }
+
+    [Fact]
+    public void BurnAndPoisonTakeAFifthOfTotalHpAtTheEndOfEachTurn()
+    {
+        // A burn from the player's TailAttack; the enemy, out of mana, always skips.
+        ToLoading(Save(Huge(MonsterNames.Magmageddon)), 5);
+        Foes(Huge(MonsterNames.Bulkrab, m => { Stat(m, "totalMana", 0); Stat(m, "manaPerTurn", 0); }));
+        BattleRepo repo = ToChoice();
+        MonsterData foe = repo.enemy.diamonst.data;
+        for (int turn = 0; turn < 12 && foe.instanceData.status == StatusAlterations.None; turn++)
+            Turn(repo, 3);
+        Assert.Equal(StatusAlterations.Burnt, foe.instanceData.status);
+        Assert.Equal("Burnt", repo.generalUI.enemyStatus.text);
+        Assert.Equal(1f, repo.enemy.diamonstPanel.burnCanvasGroup.alpha);
+        int hp = foe.instanceData.currentHP;
+        Turn(repo);
+        Assert.Equal(hp - 6000, foe.instanceData.currentHP);
+        Assert.Equal((hp - 6000).ToString(), Text(Ui + "enemyPanel/currentHp"));
+
+        // A poison from the enemy's Poison Thorn on the player's SonicPunch.
+        ToLoading(Save(Huge(MonsterNames.Kurokage)), 5);
+        Foes(Huge(MonsterNames.Sephlor, m => { Stat(m, "totalMana", 0); Stat(m, "manaPerTurn", 0); }));
+        repo = ToChoice();
+        MonsterData mine = repo.player.diamonst.data;
+        for (int turn = 0; turn < 12 && mine.instanceData.status == StatusAlterations.None; turn++)
+            Turn(repo, 0);
+        Assert.Equal(StatusAlterations.Poisoned, mine.instanceData.status);
+        Assert.Equal(1f, repo.player.diamonstPanel.poisonCanvasGroup.alpha);
+        hp = mine.instanceData.currentHP;
+        Turn(repo);
+        Assert.Equal(hp - 6000, mine.instanceData.currentHP);
+    }
+
+    [Fact]
+    public void BuffsAndDebuffsStopAtTheirCapsWithTheirMessages()
+    {
+        ToLoading(Save(Sure(MonsterNames.Kurokage, m => m.instanceData.ability = Ability.Immunity)), 7);
+        Foes(Monster(MonsterNames.Bulkrab));
+        BattleRepo repo = ToChoice();
+        Turn(repo, 3);
+        Assert.Equal("+1", repo.player.diamonstPanel.buffStats[0].text);
+        Assert.Equal("Kurokage's elemental Attack increased by 1 level", repo.generalUI.buffDebuffOnPlayer.message.text);
+        Turn(repo, 3);
+        Turn(repo, 3);
+        Assert.Equal("+2", repo.player.diamonstPanel.buffStats[0].text);
+        Assert.Equal("+2", repo.player.diamonstPanel.buffStats[2].text);
+        Assert.Equal("Kurokage's elemental Attack has reached max level", repo.generalUI.buffDebuffOnPlayer.message.text);
+
+        ToLoading(Save(Sure(MonsterNames.Kitsu)), 7);
+        Foes(Monster(MonsterNames.Bulkrab));
+        repo = ToChoice();
+        for (int turn = 0; turn < 6 && repo.enemy.diamonstPanel.buffStats[5].text != "-2"; turn++)
+            Turn(repo, 1);
+        Assert.Equal("-2", repo.enemy.diamonstPanel.buffStats[5].text);
+        for (int turn = 0; turn < 6 && !repo.generalUI.buffDebuffOnEnemy.message.text.EndsWith("has reached max level"); turn++)
+            Turn(repo, 1);
+        Assert.EndsWith("has reached max level", repo.generalUI.buffDebuffOnEnemy.message.text);
+        Assert.Equal("-2", repo.enemy.diamonstPanel.buffStats[5].text);
+    }
+
+    [Fact]
+    public void TheEnemyAiSwapsAttacksOrSkipsByItsIntelligence()
+    {
+        MonsterData[] foes = { Monster(MonsterNames.Magmageddon), Monster(MonsterNames.Thourus) };
+        ToLoading(Save(Sure(MonsterNames.Bulkrab), Monster(MonsterNames.Kitsu)), 8);
+        Foes(foes);
+        BattleRepo repo = ToChoice();
+        repo.settings.enemyAI.intelligence = 100;
+        Assert.Contains("James: MAGMAGEDDON, get back!", Turn(repo));
+        Assert.Equal(MonsterNames.Thourus, repo.enemy.diamonst.data.monsterName);
+        Assert.Contains("James: THOURUS, use THUNDERRAIN!", Turn(repo));
+
+        ToLoading(Save(Sure(MonsterNames.Bulkrab, m => m.instanceData.currentHP = 50), Monster(MonsterNames.Kitsu)), 8);
+        Foes(Monster(MonsterNames.Magmageddon), Monster(MonsterNames.Thourus));
+        repo = ToChoice();
+        repo.settings.enemyAI.intelligence = 100;
+        Assert.Contains("James: MAGMAGEDDON, use ERUPTION!", Turn(repo));
+
+        ToLoading(Save(Sure(MonsterNames.Bulkrab)), 8);
+        // No move costs strictly less than 15 mana, so the enemy skips although HornAttack costs 15.
+        Foes(Monster(MonsterNames.Thourus, m => Stat(m, "totalMana", 15)));
+        repo = ToChoice();
+        Assert.Contains("THOURUS skipped the turn!", Turn(repo));
+    }
+
+    [Fact]
+    public void AFaintedMonsterForcesASubstituteThroughTheTeamStrip()
+    {
+        ToLoading(Save(Monster(MonsterNames.Bulkrab, m => m.instanceData.currentHP = 1), Monster(MonsterNames.Thourus)), 9);
+        Foes(Sure(MonsterNames.Magmageddon));
+        BattleRepo repo = ToChoice();
+        TeamModuleRepo strip = GameRun.Get<TeamModuleRepo>("Canvas/TeamModule");
+        GameRun.Input("click " + Central);
+        Until(() => strip.canvasGroup.blocksRaycasts && repo.player.diamonst.data.instanceData.currentHP == 0 && !strip.diamonsts[0].infoPanel.hitbox.interactable, 30f);
+        Assert.Equal(0f, strip.diamonsts[0].infoPanel.lifeBar.fillAmount);
+        GameRun.Input("wait 1", "click " + Slot + "1/infoPanel/hitbox", "wait 0.5", "click " + Slot + "1/replacePanel/yesHitbox");
+        Until(() => Choosing(repo), 30f);
+        Assert.Equal(MonsterNames.Thourus, repo.player.diamonst.data.monsterName);
+        Assert.Equal(0, GameRun.Player.localData.duelLost);
+    }
+
+    [Fact]
+    public void DefeatAndVictoryAreCountedAndTheirButtonsGoBackToTheMainMenu()
+    {
+        ToLoading(Save(Monster(MonsterNames.Bulkrab, m => m.instanceData.currentHP = 1)), 10);
+        Foes(Sure(MonsterNames.Magmageddon));
+        BattleRepo repo = ToChoice();
+        GameRun.Input("click " + Central);
+        Until(() => repo.generalUI.defeatPanel.alpha == 1f, 30f);
+        Assert.Equal(1, GameRun.Player.localData.duelLost);
+        GameRun.Input("click " + Ui + "generalUI/defeatPanel/defeatButton", "wait 1");
+        Assert.Equal("MainMenu", GameRun.Scene);
+        Assert.Equal(1, GameRun.Player.localData.duelLost);
+
+        SensibleData save = Save(Sure(MonsterNames.Kurokage, m => Stat(m, "physicalAttack", 2000)));
+        save.duelLost = 4;
+        ToLoading(save, 10);
+        Foes(Monster(MonsterNames.Bulkrab));
+        repo = ToChoice();
+        GameRun.Input("click " + Moves + "0", "click " + Central);
+        Until(() => repo.generalUI.victoryPanel.alpha == 1f, 30f);
+        Assert.Equal(1, GameRun.Player.localData.duelWon);
+        GameRun.Input("click " + Ui + "generalUI/victoryPanel/victoryButton", "wait 1");
+        Assert.Equal("MainMenu", GameRun.Scene);
+        Assert.Equal(1, GameRun.Player.localData.duelWon);
+        Assert.Equal(4, GameRun.Player.localData.duelLost);
+    }
+
+    [Fact]
+    public void TheChoiceTimerSkipsTheTurnAndManaGreysOutMoves()
+    {
+        ToLoading(Save(Monster(MonsterNames.Magmageddon, m => Stat(m, "totalMana", 25))), 11);
+        Foes(Monster(MonsterNames.Bulkrab));
+        BattleRepo repo = ToChoice();
+        Assert.Equal(new[] { false, false, true, true }, repo.uIButtons.moves.Select(m => m.button.interactable));
+        GameRun.Input("click " + Moves + "2", "wait 5");
+        Assert.InRange(repo.uIButtons.centralButton.timeBar.fillAmount, 0.4f, 0.6f);
+        List<string> said = new List<string>();
+        Until(() => said.Contains("MAGMAGEDDON skipped the turn!"), 15f, () => Said(repo, said));
+        Until(() => Choosing(repo), 60f);
+        Assert.Equal(25 + 12, repo.player.diamonst.data.instanceData.currentMana);
+        Assert.Equal(new[] { false, true, true, true }, repo.uIButtons.moves.Select(m => m.button.interactable));
+        Assert.Equal("SKIP", Text(Central + "/name"));
+    }
+
+    [Fact]
+    public void GesturesGiveTheirBonusOnlyWhenTracedInTime()
+    {
+        ToLoading(Save(Sure(MonsterNames.Bulkrab, m => Stat(m, "totalMana", 200))), 12);
+        Foes(Monster(MonsterNames.Kitsu));
+        BattleRepo repo = ToChoice();
+        BattleRepo.GestureFeedback feedback = repo.gestureFeedback;
+        List<string> circle = new List<string> { "wait 0.5", "press " + Gestures + "Circle/collider0" };
+        for (int i = 1; i <= 11; i++)
+            circle.Add("move " + Gestures + "Circle/collider" + i % 4);
+        circle.Add("release");
+
+        bool success = false, fail = false;
+        Action seen = () => { success |= feedback.successPanel.alpha > 0f; fail |= feedback.failPanel.alpha > 0f; };
+        GameRun.Input("click " + Moves + "0", "click " + Central);
+        GameRun.Input(circle.ToArray());
+        Until(() => Choosing(repo), 60f, seen);
+        Assert.True(success && !fail);
+        Assert.Equal("Critic", feedback.bonusStat.text);
+        Assert.Equal(1f, GameRun.Get<Image>(Gestures + "Circle/loadingImage").fillAmount);
+
+        success = false;
+        GameRun.Input("click " + Moves + "2", "click " + Central);
+        GameRun.Input(circle.ToArray());
+        Until(() => Choosing(repo), 60f, seen);
+        Assert.True(success && !fail);
+        Assert.Equal("Speed", feedback.bonusStat.text);
+
+        success = false;
+        GameRun.Input("click " + Moves + "3", "click " + Central, "wait 0.5", "press " + Gestures + "Slash/collider0",
+            "move " + Gestures + "Slash/collider1", "move " + Gestures + "Slash/collider2", "release");
+        Until(() => Choosing(repo), 60f, seen);
+        Assert.True(success && !fail);
+
+        success = false;
+        GameRun.Input("click " + Moves + "1", "click " + Central, "wait 0.1", "press " + Gestures + "Crosshair/innerCollider", "release");
+        Until(() => Choosing(repo), 60f, seen);
+        Assert.True(fail && !success);
+    }
+
+    [Fact]
+    public void GlobalRepoSortsAndFiltersMovesByDamageAndMana()
+    {
+        GameRun.Start();
+        GlobalRepo global = GameObject.FindGameObjectWithTag("GlobalRepo").GetComponent<GlobalRepo>();
+        Func<Move[], MoveInstance[]> moves = _m => _m.Select(m => new MoveInstance { move = m }).ToArray();
+        Func<MoveStats[], string[]> names = _m => _m.Select(m => m.moveName).ToArray();
+        MoveInstance[] set = moves(new[] { Move.PowerUp, Move.Bite, Move.Eruption, Move.BubbleAttack });
+
+        Assert.Equal(new[] { "Eruption", "Bite", "BubbleAttack", "PowerUp" }, names(global.GetSortedMovesByDamage(set)));
+        Assert.Equal(new[] { "Bite", "BubbleAttack", "PowerUp" }, names(global.GetSortedMovesByDamage(set, 30)));
+        Assert.Equal(new[] { "Eruption", "Bite", "BubbleAttack" }, names(global.GetSortedMovesWithDamage(set)));
+        Assert.Equal(new[] { "Bite", "BubbleAttack" }, names(global.GetSortedMovesWithDamage(set, 10)));
+        Assert.Equal("Eruption", global.GetMoveWithMaxDamage(set).moveName);
+        Assert.Equal("Bite", global.GetMoveWithMaxDamage(set, 30).moveName);
+        Assert.Equal("PowerUp", global.GetMoveWithMaxDamage(set, 0).moveName);
+        Assert.Equal(new[] { "PowerUp", "Bite", "BubbleAttack" }, names(global.GetAllMoves(set, 30)));
+        Assert.Equal(new[] { "PowerUp" }, names(global.GetNoDamageMoves(set)));
+        Assert.Empty(global.GetNoDamageMoves(set, 10));
     }
     #endregion
 }
