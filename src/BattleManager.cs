@@ -1015,7 +1015,7 @@ public class BattleManager : GeneralUIManager
                     {
                         buffLevelEnemy[statIndex] += _move.effects.buffDebuff.buffLevel;
                         battleRepo.generalUI.buffDebuffOnEnemy.message.text = battleRepo.enemy.diamonst.data.monsterName + "'s " +
-                            buffDebuffTexts[statIndex] + " decreased by " + _move.effects.buffDebuff.buffLevel + (_move.effects.buffDebuff.buffLevel > 1 ? " levels" : " level");
+                            buffDebuffTexts[statIndex] + " decreased by " + Mathf.Abs(_move.effects.buffDebuff.buffLevel) + (Mathf.Abs(_move.effects.buffDebuff.buffLevel) > 1 ? " levels" : " level");
                     }
                     else
                     {
@@ -1336,7 +1336,7 @@ public class BattleManager : GeneralUIManager
                         {
                             buffLevelPlayer[statIndex] += _move.effects.buffDebuff.buffLevel;
                             battleRepo.generalUI.buffDebuffOnPlayer.message.text = battleRepo.player.diamonst.data.monsterName + "'s " +
-                                buffDebuffTexts[statIndex] + " decreased by " + _move.effects.buffDebuff.buffLevel + (_move.effects.buffDebuff.buffLevel > 1 ? " levels" : " level");
+                                buffDebuffTexts[statIndex] + " decreased by " + Mathf.Abs(_move.effects.buffDebuff.buffLevel) + (Mathf.Abs(_move.effects.buffDebuff.buffLevel) > 1 ? " levels" : " level");
                         }
                         else
                         {

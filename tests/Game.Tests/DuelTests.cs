@@ -389,9 +389,14 @@ public class DuelTests
         ToLoading(Save(Sure(MonsterNames.Kitsu)), 7);
         Foes(Monster(MonsterNames.Bulkrab));
         repo = ToChoice();
+        HashSet<string> messages = new HashSet<string>();
         for (int turn = 0; turn < 6 && repo.enemy.diamonstPanel.buffStats[5].text != "-2"; turn++)
-            Turn(repo, 1);
+        {
+            GameRun.Input("click " + Moves + "1", "click " + Central);
+            Until(() => Choosing(repo), 60f, () => messages.Add(repo.generalUI.buffDebuffOnEnemy.message.text));
+        }
         Assert.Equal("-2", repo.enemy.diamonstPanel.buffStats[5].text);
+        Assert.Contains("Bulkrab's accuracy decreased by 1 level", messages);
         for (int turn = 0; turn < 6 && !repo.generalUI.buffDebuffOnEnemy.message.text.EndsWith("has reached max level"); turn++)
             Turn(repo, 1);
         Assert.EndsWith("has reached max level", repo.generalUI.buffDebuffOnEnemy.message.text);
