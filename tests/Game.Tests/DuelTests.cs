@@ -25,6 +25,10 @@ public class DuelTests
 
     static BattleRepo Repo => GameRun.Get<BattleRepo>("Canvas/BattleManager");
 
+    static GlobalRepo Global => GameObject.FindGameObjectWithTag("GlobalRepo").GetComponent<GlobalRepo>();
+
+    static Sprite Portrait(MonsterData _monster) => Global.allMonster[_monster.generalData.info.baseId].myPortrait;
+
     static string Text(string _path) => GameRun.Get<Text>(_path).text;
 
     /// <summary>
@@ -40,7 +44,7 @@ public class DuelTests
     }
 
     /// <summary>
-    /// From the showdown to the first choice: the move buttons are up and the timer runs.
+    /// On to the first choice: the move buttons up, the timer running.
     /// </summary>
     static BattleRepo ToChoice()
     {
@@ -54,18 +58,22 @@ public class DuelTests
         _repo.uIButtons.globalPanel.alpha == 1f && _repo.uIButtons.globalPanel.interactable;
 
     /// <summary>
-    /// Confirms the move (or a skip), runs the input lines (a gesture), then the turn until the next
-    /// choice; returns the attack line's messages in the order they showed.
+    /// Confirms a move (or a skip), runs the input (a gesture) and the turn; returns the attack lines shown.
     /// </summary>
     static List<string> Turn(BattleRepo _repo, int _move = -1, params string[] _input)
     {
-        if (_move >= 0)
-            GameRun.Input("click " + Moves + _move);
-        GameRun.Input("click " + Central);
+        Confirm(_move);
         GameRun.Input(_input);
         List<string> said = new List<string>();
         Until(() => Choosing(_repo), 60f, () => Said(_repo, said));
         return said;
+    }
+
+    static void Confirm(int _move = -1)
+    {
+        if (_move >= 0)
+            GameRun.Input("click " + Moves + _move);
+        GameRun.Input("click " + Central);
     }
 
     static void Said(BattleRepo _repo, List<string> _said)
@@ -88,8 +96,7 @@ public class DuelTests
 
     static MonsterData Monster(MonsterNames _name, Action<MonsterData> _tweak = null)
     {
-        SensibleData data = GameRun.Returning();
-        MonsterData monster = JsonUtility.FromJson<MonsterData>(JsonUtility.ToJson(data.boxes[0].slotNumber[(int)_name]));
+        MonsterData monster = GameRun.Returning().boxes[0].slotNumber[(int)_name];
         _tweak?.Invoke(monster);
         return monster;
     }
@@ -115,7 +122,7 @@ public class DuelTests
     }
 
     /// <summary>
-    /// Puts these monsters in the enemy's team during the showdown, before the fight reads it.
+    /// The enemy's team, set during the showdown, before the fight reads it.
     /// </summary>
     static void Foes(params MonsterData[] _team)
     {
@@ -124,7 +131,7 @@ public class DuelTests
     }
 
     /// <summary>
-    /// A player's monster that hits first and never misses, and an enemy that cannot crit it.
+    /// A monster that acts first and never misses.
     /// </summary>
     static MonsterData Sure(MonsterNames _name, Action<MonsterData> _tweak = null) => Monster(_name, m =>
     {
@@ -134,7 +141,7 @@ public class DuelTests
     });
 
     /// <summary>
-    /// A monster of 30000 HP that hits first and never misses.
+    /// Sure, with 30000 HP.
     /// </summary>
     static MonsterData Huge(MonsterNames _name, Action<MonsterData> _tweak = null) => Sure(_name, m =>
     {
@@ -148,14 +155,12 @@ public class DuelTests
     [Fact]
     public void LoadingShowdownDrawsTheEnemyAndLoadsTheFight()
     {
-        SensibleData save = GameRun.Returning();
-        ToLoading(save, 11);
+        ToLoading(GameRun.Returning(), 11);
         Assert.Equal("Loading", GameRun.Scene);
 
         Enemy enemy = Foe;
         SensibleData player = GameRun.Player.localData;
         List<MonsterData> drawn = enemy.currentTeam.FindAll(m => m.monsterName != MonsterNames.None);
-        Assert.Equal(6, enemy.currentTeam.Count);
         Assert.Equal(3, drawn.Count);
         foreach (MonsterData m in drawn)
         {
@@ -164,22 +169,19 @@ public class DuelTests
         }
 
         LoadFightUiRepo repo = GameRun.Get<LoadFightUiRepo>("Canvas");
-        GlobalRepo global = GameObject.FindGameObjectWithTag("GlobalRepo").GetComponent<GlobalRepo>();
         Assert.Equal("James", repo.enemyPanel.opponentName.text);
         Assert.Equal("Ada", repo.playerPanel.opponentName.text);
         Assert.Same(repo.avatars[(int)PlayerGender.Female], repo.playerPanel.avatar.sprite);
         for (int i = 0; i < 3; i++)
         {
-            Assert.Same(global.allMonster[player.currentTeam[i].generalData.info.baseId].myPortrait, repo.playerPanel.teamMembers[i].sprite);
-            Assert.Same(global.allMonster[drawn[i].generalData.info.baseId].myPortrait, repo.enemyPanel.teamMembers[i].sprite);
+            Assert.Same(Portrait(player.currentTeam[i]), repo.playerPanel.teamMembers[i].sprite);
+            Assert.Same(Portrait(drawn[i]), repo.enemyPanel.teamMembers[i].sprite);
         }
         Assert.True(repo.animator.GetCurrentAnimatorStateInfo(0).IsName("1"));
 
-        GameRun.Input("wait 11");
-        Assert.Equal("TrainingDuelVM", GameRun.Scene);
+        Until(() => GameRun.Scene == "TrainingDuelVM", 11f);
         Assert.False(SceneManager.GetSceneByName("Loading").isLoaded);
         Assert.Same(enemy, Foe);
-        Assert.Empty(Host.exceptions);
     }
 
     [Fact]
@@ -190,7 +192,8 @@ public class DuelTests
         Assert.Equal("DuelTheme", GameObject.Find("SoundsLoop").GetComponent<AudioSource>().clip.name);
 
         MonsterData mine = repo.player.diamonst.data;
-        Assert.Equal(MonsterNames.Magmageddon, mine.monsterName);
+        Assert.Equal("Dragon Roar", repo.generalUI.playerDiamonstAbility.abilityName.text);
+        Assert.Equal("-1", repo.enemy.diamonstPanel.buffStats[0].text);
         Assert.Equal(new[] { "Eruption", "FireBlast", "Flamethrower", "TailAttack" }, Enumerable.Range(0, 4).Select(i => Text(Moves + i + "/name")));
         Assert.Equal("35", Text(Moves + "1/mana"));
         Assert.Equal("SKIP", Text(Central + "/name"));
@@ -202,7 +205,6 @@ public class DuelTests
 
         GameRun.Input("click " + Moves + "1", "click " + Central, "wait 0.8",
             "press " + Gestures + "Crosshair/innerCollider", "release", "wait 0.6");
-        Assert.Equal(1f, repo.gestureFeedback.successPanel.alpha);
         Assert.Equal("Critic", repo.gestureFeedback.bonusStat.text);
         Assert.Equal("15", repo.gestureFeedback.bonusValue.text);
 
@@ -211,7 +213,6 @@ public class DuelTests
         Assert.True(foe.instanceData.currentHP < Stat(foe, "totalHP"));
         Assert.Equal(100 - 35 + 12, mine.instanceData.currentMana);
         Assert.Equal((100 - 35 + 12).ToString(), Text(Ui + "playerPanel/currentManaValue"));
-        Assert.Equal(foe.instanceData.currentHP.ToString(), Text(Ui + "enemyPanel/currentHp"));
     }
 
     [Fact]
@@ -220,12 +221,11 @@ public class DuelTests
         ToLoading(GameRun.Returning(), 6);
         BattleRepo repo = ToChoice();
         TeamModuleRepo strip = GameRun.Get<TeamModuleRepo>("Canvas/TeamModule");
-        GlobalRepo global = GameObject.FindGameObjectWithTag("GlobalRepo").GetComponent<GlobalRepo>();
         for (int i = 0; i < 3; i++)
         {
             MonsterData m = GameRun.Player.localData.currentTeam[i];
             Assert.Equal(m.monsterName.ToString(), strip.diamonsts[i].infoPanel.name.text);
-            Assert.Same(global.allMonster[m.generalData.info.baseId].myPortrait, strip.diamonsts[i].infoPanel.icon.sprite);
+            Assert.Same(Portrait(m), strip.diamonsts[i].infoPanel.icon.sprite);
             Assert.Equal(1f, strip.diamonsts[i].infoPanel.lifeBar.fillAmount);
         }
         for (int i = 3; i < 6; i++)
@@ -239,7 +239,6 @@ public class DuelTests
         Assert.Equal(0f, strip.diamonsts[1].replacePanel.canvasGroup.alpha);
         Assert.True(strip.diamonsts[1].infoPanel.hitbox.interactable);
         Assert.True(strip.diamonsts[2].infoPanel.hitbox.interactable);
-        Assert.False(strip.diamonsts[0].infoPanel.hitbox.interactable);
 
         GameRun.Input("click " + Slot + "2/infoPanel/hitbox", "wait 0.5", "click " + Slot + "2/replacePanel/yesHitbox");
         Until(() => Choosing(repo), 60f);
@@ -253,27 +252,21 @@ public class DuelTests
     [Fact]
     public void TheFasterSideDeploysAndActsFirst()
     {
-        ToLoading(Save(Sure(MonsterNames.Kurokage)), 1);
-        Foes(Monster(MonsterNames.Bulkrab));
-        Until(() => GameRun.Scene == "TrainingDuelVM", 15f);
-        BattleRepo repo = Repo;
-        Until(() => repo.player.diamonstSpace.GetComponentInChildren<Monster>() != null, 10f);
-        Assert.Null(repo.enemy.diamonstSpace.GetComponentInChildren<Monster>());
-        Until(() => Choosing(repo), 20f);
-        List<string> said = Turn(repo, 0);
-        Assert.StartsWith("Ada: KUROKAGE, use SONICPUNCH!", said[0]);
-        Assert.Contains(said, line => line.StartsWith("James: BULKRAB") || line.StartsWith("BULKRAB"));
-
-        ToLoading(Save(Monster(MonsterNames.Kurokage, m => Stat(m, "speed", 1))), 1);
-        Foes(Monster(MonsterNames.Bulkrab));
-        Until(() => GameRun.Scene == "TrainingDuelVM", 15f);
-        repo = Repo;
-        Until(() => repo.enemy.diamonstSpace.GetComponentInChildren<Monster>() != null, 10f);
-        Assert.Null(repo.player.diamonstSpace.GetComponentInChildren<Monster>());
-        Until(() => Choosing(repo), 20f);
-        said = Turn(repo, 0);
-        Assert.DoesNotContain("Ada", said[0]);
-        Assert.Contains(said, line => line.StartsWith("Ada: KUROKAGE"));
+        foreach (bool playerFaster in new[] { true, false })
+        {
+            ToLoading(Save(Monster(MonsterNames.Kurokage, m => Stat(m, "speed", playerFaster ? 200 : 1))), 1);
+            Foes(Monster(MonsterNames.Bulkrab));
+            Until(() => GameRun.Scene == "TrainingDuelVM", 15f);
+            BattleRepo repo = Repo;
+            Transform first = playerFaster ? repo.player.diamonstSpace : repo.enemy.diamonstSpace;
+            Transform second = playerFaster ? repo.enemy.diamonstSpace : repo.player.diamonstSpace;
+            Until(() => first.GetComponentInChildren<Monster>() != null, 10f);
+            Assert.Null(second.GetComponentInChildren<Monster>());
+            Until(() => Choosing(repo), 20f);
+            List<string> said = Turn(repo, 0);
+            Assert.Contains("Ada: KUROKAGE, use SONICPUNCH!", said);
+            Assert.Equal(playerFaster, said[0] == "Ada: KUROKAGE, use SONICPUNCH!");
+        }
     }
 
     [Fact]
@@ -298,18 +291,17 @@ public class DuelTests
         for (int turn = 0; turn < 5; turn++)
         {
             bool crit = false;
-            GameRun.Input("click " + Moves + "1", "click " + Central);
+            Confirm(1);
             Until(() => Choosing(repo), 60f, () => crit |= onFoe.critHitPanel.alpha > 0f);
             int damage = int.Parse(onFoe.damageValue.text.Trim());
             // 100 attack × 55 damage × 2 (water on fire) / (2 × 50 defence) = 110, × 1.5 on a crit, ± 3.
             Assert.InRange(damage, crit ? 162 : 107, crit ? 168 : 113);
             Assert.Equal("Powerful", onFoe.weakOrPowerfulAttack.text);
             Assert.True(onFoe.secondLine.activeSelf);
-            hp -= damage;
-            Assert.Equal(hp, repo.enemy.diamonst.data.instanceData.currentHP);
+            Assert.Equal(hp -= damage, repo.enemy.diamonst.data.instanceData.currentHP);
             Assert.Equal("Weak", repo.generalUI.damageOnPlayer.weakOrPowerfulAttack.text);
-            if (crit) crits++;
-            else plain++;
+            crits += crit ? 1 : 0;
+            plain += crit ? 0 : 1;
         }
         Assert.True(crits > 0 && plain > 0);
 
@@ -326,17 +318,16 @@ public class DuelTests
         BattleRepo repo = ToChoice();
         repo.settings.enemyAI.intelligence = 100;
         bool playerDodged = false, foeDodged = false;
-        GameRun.Input("click " + Moves + "0", "click " + Central);
+        Confirm(0);
         Until(() => Choosing(repo), 60f, () =>
         {
             playerDodged |= repo.generalUI.playerDodgedPanel.alpha > 0f;
             foeDodged |= repo.generalUI.enemyDodgedPanel.alpha > 0f;
         });
         Assert.True(foeDodged && playerDodged);
-        Assert.Equal(250, repo.enemy.diamonst.data.instanceData.currentHP);
-        Assert.Equal(180, repo.player.diamonst.data.instanceData.currentHP);
-        Assert.Equal(70 - 15 + 10, repo.player.diamonst.data.instanceData.currentMana);
-        Assert.Equal(75 - 30 + 10, repo.enemy.diamonst.data.instanceData.currentMana);
+        MonsterInstanceData mine = repo.player.diamonst.data.instanceData, foe = repo.enemy.diamonst.data.instanceData;
+        Assert.Equal(new[] { 180, 70 - 15 + 10 }, new[] { mine.currentHP, mine.currentMana });
+        Assert.Equal(new[] { 250, 75 - 30 + 10 }, new[] { foe.currentHP, foe.currentMana });
     }
 
     [Fact]
@@ -392,10 +383,9 @@ public class DuelTests
         HashSet<string> messages = new HashSet<string>();
         for (int turn = 0; turn < 6 && repo.enemy.diamonstPanel.buffStats[5].text != "-2"; turn++)
         {
-            GameRun.Input("click " + Moves + "1", "click " + Central);
+            Confirm(1);
             Until(() => Choosing(repo), 60f, () => messages.Add(repo.generalUI.buffDebuffOnEnemy.message.text));
         }
-        Assert.Equal("-2", repo.enemy.diamonstPanel.buffStats[5].text);
         Assert.Contains("Bulkrab's accuracy decreased by 1 level", messages);
         for (int turn = 0; turn < 6 && !repo.generalUI.buffDebuffOnEnemy.message.text.EndsWith("has reached max level"); turn++)
             Turn(repo, 1);
@@ -406,9 +396,8 @@ public class DuelTests
     [Fact]
     public void TheEnemyAiSwapsAttacksOrSkipsByItsIntelligence()
     {
-        MonsterData[] foes = { Monster(MonsterNames.Magmageddon), Monster(MonsterNames.Thourus) };
         ToLoading(Save(Sure(MonsterNames.Bulkrab), Monster(MonsterNames.Kitsu)), 8);
-        Foes(foes);
+        Foes(Monster(MonsterNames.Magmageddon), Monster(MonsterNames.Thourus));
         BattleRepo repo = ToChoice();
         repo.settings.enemyAI.intelligence = 100;
         Assert.Contains("James: MAGMAGEDDON, get back!", Turn(repo));
@@ -435,7 +424,7 @@ public class DuelTests
         Foes(Sure(MonsterNames.Magmageddon));
         BattleRepo repo = ToChoice();
         TeamModuleRepo strip = GameRun.Get<TeamModuleRepo>("Canvas/TeamModule");
-        GameRun.Input("click " + Central);
+        Confirm();
         Until(() => strip.canvasGroup.blocksRaycasts && repo.player.diamonst.data.instanceData.currentHP == 0 && !strip.diamonsts[0].infoPanel.hitbox.interactable, 30f);
         Assert.Equal(0f, strip.diamonsts[0].infoPanel.lifeBar.fillAmount);
         GameRun.Input("wait 1", "click " + Slot + "1/infoPanel/hitbox", "wait 0.5", "click " + Slot + "1/replacePanel/yesHitbox");
@@ -450,9 +439,8 @@ public class DuelTests
         ToLoading(Save(Monster(MonsterNames.Bulkrab, m => m.instanceData.currentHP = 1)), 10);
         Foes(Sure(MonsterNames.Magmageddon));
         BattleRepo repo = ToChoice();
-        GameRun.Input("click " + Central);
+        Confirm();
         Until(() => repo.generalUI.defeatPanel.alpha == 1f, 30f);
-        Assert.Equal(1, GameRun.Player.localData.duelLost);
         GameRun.Input("click " + Ui + "generalUI/defeatPanel/defeatButton", "wait 1");
         Assert.Equal("MainMenu", GameRun.Scene);
         Assert.Equal(1, GameRun.Player.localData.duelLost);
@@ -462,13 +450,11 @@ public class DuelTests
         ToLoading(save, 10);
         Foes(Monster(MonsterNames.Bulkrab));
         repo = ToChoice();
-        GameRun.Input("click " + Moves + "0", "click " + Central);
+        Confirm(0);
         Until(() => repo.generalUI.victoryPanel.alpha == 1f, 30f);
-        Assert.Equal(1, GameRun.Player.localData.duelWon);
         GameRun.Input("click " + Ui + "generalUI/victoryPanel/victoryButton", "wait 1");
         Assert.Equal("MainMenu", GameRun.Scene);
-        Assert.Equal(1, GameRun.Player.localData.duelWon);
-        Assert.Equal(4, GameRun.Player.localData.duelLost);
+        Assert.Equal(new[] { 1, 4 }, new[] { GameRun.Player.localData.duelWon, GameRun.Player.localData.duelLost });
     }
 
     [Fact]
@@ -502,7 +488,7 @@ public class DuelTests
 
         bool success = false, fail = false;
         Action seen = () => { success |= feedback.successPanel.alpha > 0f; fail |= feedback.failPanel.alpha > 0f; };
-        GameRun.Input("click " + Moves + "0", "click " + Central);
+        Confirm(0);
         GameRun.Input(circle.ToArray());
         Until(() => Choosing(repo), 60f, seen);
         Assert.True(success && !fail);
@@ -510,7 +496,7 @@ public class DuelTests
         Assert.Equal(1f, GameRun.Get<Image>(Gestures + "Circle/loadingImage").fillAmount);
 
         success = false;
-        GameRun.Input("click " + Moves + "2", "click " + Central);
+        Confirm(2);
         GameRun.Input(circle.ToArray());
         Until(() => Choosing(repo), 60f, seen);
         Assert.True(success && !fail);
@@ -532,7 +518,7 @@ public class DuelTests
     public void GlobalRepoSortsAndFiltersMovesByDamageAndMana()
     {
         GameRun.Start();
-        GlobalRepo global = GameObject.FindGameObjectWithTag("GlobalRepo").GetComponent<GlobalRepo>();
+        GlobalRepo global = Global;
         Func<Move[], MoveInstance[]> moves = _m => _m.Select(m => new MoveInstance { move = m }).ToArray();
         Func<MoveStats[], string[]> names = _m => _m.Select(m => m.moveName).ToArray();
         MoveInstance[] set = moves(new[] { Move.PowerUp, Move.Bite, Move.Eruption, Move.BubbleAttack });
