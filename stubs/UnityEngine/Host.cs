@@ -100,9 +100,12 @@ namespace UnityEngine
             Input.pendingUp = true;
         }
 
-        /// <summary>The screen point of t's world position through Camera.main (z = depth).</summary>
+        /// <summary>The screen point of t's world position through Camera.main (z = depth); on a screen-space
+        /// overlay canvas, its position is already in screen units.</summary>
         public static Vector3 ScreenPointOf(Transform t)
         {
+            Canvas canvas = t.GetComponentInParent<Canvas>();
+            if (canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay) return t.position;
             Camera camera = Camera.main;
             return camera != null ? camera.WorldToScreenPoint(t.position) : t.position;
         }
