@@ -94,8 +94,6 @@ namespace UnityEngine
         public void SetTrigger(string name) { m_Parameters[name] = true; }
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
         public void SetInteger(string name, int value) { m_Parameters[name] = value; }
-        public bool GetBool(string name) { return m_Parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public int GetInteger(string name) { return m_Parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
 
         string State
         {

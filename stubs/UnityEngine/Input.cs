@@ -56,11 +56,9 @@ namespace UnityEngine
         }
 
         public static Vector3 mousePosition { get { return s_Mouse; } }
-        public static bool GetMouseButton(int button) { return button == Input.button && (held || s_Down); }
         public static bool GetMouseButtonDown(int button) { return button == Input.button && s_Down; }
         public static bool GetMouseButtonUp(int button) { return button == Input.button && s_Up; }
 
-        public static int touchCount { get { return s_Touches.Length; } }
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
 
         public static Touch GetTouch(int index)

@@ -58,7 +58,6 @@ namespace UnityEngine
     {
         static readonly Logger s_Logger = new Logger();
 
-        public static ILogger unityLogger { get { return s_Logger; } }
         public static ILogger logger { get { return s_Logger; } }
 
         static void Write(string prefix, object message)

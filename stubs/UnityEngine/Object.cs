@@ -26,7 +26,6 @@ namespace UnityEngine
         internal virtual string GetName() { return m_Name; }
         internal virtual void SetName(string value) { m_Name = value ?? ""; }
 
-        public int GetInstanceID() { return m_Id; }
 
         static bool IsNull(Object o) { return o is null || o.destroyed; }
 
@@ -59,12 +58,6 @@ namespace UnityEngine
         {
             if (IsNull(obj)) return;
             Engine.pendingDestroys.Add(new KeyValuePair<Object, double>(obj, Engine.time + Math.Max(0f, t)));
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            Engine.DestroyNow(obj);
         }
 
         /// <summary>Moves the object's root into the "DontDestroyOnLoad" scene.</summary>

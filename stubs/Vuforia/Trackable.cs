@@ -29,19 +29,12 @@ namespace Vuforia
 
         public string TrackableName { get { return mTrackableName; } set { mTrackableName = value; } }
 
-        public Status CurrentStatus { get { return mStatus; } }
-
         /// <summary>Adds the handler and reports the current status to it at once (previous = new = current).</summary>
         public void RegisterTrackableEventHandler(ITrackableEventHandler handler)
         {
             if (handler == null || Handlers.Contains(handler)) return;
             Handlers.Add(handler);
             handler.OnTrackableStateChanged(mStatus, mStatus);
-        }
-
-        public bool UnregisterTrackableEventHandler(ITrackableEventHandler handler)
-        {
-            return Handlers.Remove(handler);
         }
 
         /// <summary>Sets the tracking status; on a change, every live registered handler hears (previous, new).</summary>

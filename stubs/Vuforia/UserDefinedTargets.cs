@@ -66,9 +66,6 @@ namespace Vuforia
         }
 
         [NonSerialized] List<Registration> mRegistrations;
-        [NonSerialized] bool mScanning;
-
-        public bool IsScanning { get { return mScanning; } }
 
         List<Registration> Registrations
         {
@@ -86,14 +83,6 @@ namespace Vuforia
             handler.OnInitialized();
             handler.OnFrameQualityChanged(quality);
         }
-
-        public bool UnregisterEventHandler(IUserDefinedTargetEventHandler handler)
-        {
-            return Registrations.RemoveAll(r => r.handler == handler) > 0;
-        }
-
-        public void StartScanning() { mScanning = true; }
-        public void StopScanning() { mScanning = false; }
 
         public void BuildNewTarget(string targetName, float sceneSizeWidth)
         {
