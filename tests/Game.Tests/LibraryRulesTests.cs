@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The rules of the project's own library parts that every job rests on: the topic bus, scene loading,
-/// fades, deep copies and the save.
+/// fades and deep copies (the save is in StartTests, job 17).
 /// </summary>
 public class LibraryRulesTests
 {
@@ -133,22 +133,5 @@ public class LibraryRulesTests
         Assert.Equal(box[0].monsterName, copy[0].monsterName);
         Assert.NotEqual(1, box[0].instanceData.currentHP);
         Assert.NotEqual(999, box[0].generalData.stats[0].value);
-    }
-
-    [Fact]
-    public void TheSaveRoundTripsAndAnswersFirstBoot()
-    {
-        GameRun.Start();
-        Assert.True(EventManager.instance.InvokeFuncPred<bool>(TopicNames.IsFirstBoot.ToString()));
-        EventManager.instance.Invoke<string, PlayerGender>(TopicNames.FirstBootCompleted.ToString(), "Ada", PlayerGender.Female);
-        GameRun.Player.localData.duelWon = 7;
-        Assert.False(EventManager.instance.InvokeFuncPred<bool>(TopicNames.IsFirstBoot.ToString()));
-        Host.Quit();
-
-        GameRun.Start(null, false);
-        Assert.False(EventManager.instance.InvokeFuncPred<bool>(TopicNames.IsFirstBoot.ToString()));
-        Assert.Equal("Ada", EventManager.instance.InvokeFuncPred<string>(TopicNames.ProfileNameRequest.ToString()));
-        Assert.Equal(PlayerGender.Female, EventManager.instance.InvokeFuncPred<PlayerGender>(TopicNames.ProfileGenderRequest.ToString()));
-        Assert.Equal(7, GameRun.Player.localData.duelWon);
     }
 }

@@ -212,12 +212,16 @@ public class StartTests
         GameRun.Start();
         GameRun.Input("click Canvas/tutoModuleCanvRef/tutoKimberlyClass/interactableBtn", "wait 1",
             "type " + Gender + "nameInputField Dee", "wait 0.2", "click " + Gender + "nameSubmitBtn", "wait 2");
+        Assert.False(EventManager.instance.InvokeFuncPred<bool>(TopicNames.IsFirstBoot.ToString()));
+        GameRun.Player.localData.duelWon = 7;
         Host.Quit();
         Assert.True(File.Exists(Path.Combine(GameRun.SaveFolder, "sensibleData.json")));
 
         GameRun.Start(null, false);
         Assert.Equal("Dee", GameRun.Get<Text>(Menu + "ProfileModule/textComponent").text);
         Assert.Equal(PlayerGender.Male, GameRun.Player.localData.playerGender);
+        Assert.Equal(7, GameRun.Player.localData.duelWon);
+        Assert.False(EventManager.instance.InvokeFuncPred<bool>(TopicNames.IsFirstBoot.ToString()));
         Assert.True(Host.Find("Characters/james").activeSelf);
     }
 
