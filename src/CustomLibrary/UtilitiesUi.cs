@@ -99,19 +99,11 @@ namespace CustomLibrary
             }
             SetInteraction(_holder, true);
 
+            // The fade out after the stay is a deactivation, which ends the turn itself.
             if (_fadeOut > 0f)
             {
-                yield return new WaitForSeconds(_stay);
-                if (!IsTurn(fadeTurns, _key, _turn) || _key == null)
-                    yield break;
-                SetInteraction(_holder, false);
-                while (!FadeStep(_holder, 0f, _fadeOut))
-                {
-                    yield return null;
-                    if (!IsTurn(fadeTurns, _key, _turn) || _key == null)
-                        yield break;
-                }
-                SetInactive(_key);
+                yield return DeActivationCO(_key, _holder, _stay, _fadeOut, _turn);
+                yield break;
             }
             EndTurn(fadeTurns, _key, _turn);
         }
