@@ -145,7 +145,7 @@ public static partial class Scenes
         if (_duel)
         {
             repo.virtualRealityButton = Btn(p, "virtualRealityButton");
-            repo.fightCanvasGroup = Group(_mainCanvasGroup.transform, "fightCanvasGroup", false);
+            repo.fightCanvasGroup = Group(p, "fightCanvasGroup", false);
             repo.fightButton = Btn(repo.fightCanvasGroup.transform, "fightButton");
         }
         fixer.tdrRef = repo;

@@ -102,6 +102,8 @@ public static partial class Scenes
         menu.restartDuelBtn = Btn(m, "restartDuelBtn");
         menu.restartDuelBtn.gameObject.SetActive(_restartDuel);
         menu.newTargetBtn = Btn(m, "newTargetBtn");
+        // Off until the duel's first move choice turns it on.
+        menu.newTargetBtn.interactable = false;
         menu.newTargetBtn.gameObject.SetActive(_newTarget);
 
         GameModule game = repo.gameModuleClass;

@@ -17,6 +17,12 @@ public class DataManager : MonoBehaviour
     {
         get { return Path.Combine(Application.persistentDataPath, SAVE_FILE_NAME); }
     }
+
+    /// <summary>
+    /// Set once the save is read (or none was found); until then a quit writes nothing, as the player
+    /// data does not hold the save yet.
+    /// </summary>
+    bool loaded;
     #endregion
 
     #region AREA FUNCTION CONFIGURATION
@@ -33,6 +39,7 @@ public class DataManager : MonoBehaviour
     {
         yield return null;
         LoadLocalData();
+        loaded = true;
     }
     #endregion
 
@@ -56,6 +63,8 @@ public class DataManager : MonoBehaviour
 
     void SaveLocalData()
     {
+        if (!loaded)
+            return;
         SensibleData localData = EventManager.instance.InvokeFunc<SensibleData>(TopicNames.RequestLocalDefaultData.ToString());
         if (localData == null)
             return;

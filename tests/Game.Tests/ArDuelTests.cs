@@ -47,7 +47,7 @@ public class ArDuelTests
     static BattleRepo ToChoice()
     {
         Capture();
-        GameRun.Input("click " + Main + "fightCanvasGroup/fightButton");
+        GameRun.Input("click " + Prescene + "fightCanvasGroup/fightButton");
         BattleRepo repo = GameRun.Get<BattleRepo>("Canvas/BattleManager");
         Until(() => Choosing(repo), 20f);
         return repo;
@@ -90,6 +90,11 @@ public class ArDuelTests
 
         BattleRepo repo = ToChoice();
         Assert.Equal(0f, Alpha(Prescene.TrimEnd('/')));
+        // The fight panel hides with the prescene: a second tap starts nothing.
+        AudioSource music = GameObject.Find("SoundsLoop").GetComponent<AudioSource>();
+        string clip = music.clip.name;
+        GameRun.Input("click " + Prescene + "fightCanvasGroup/fightButton", "wait 0.5");
+        Assert.Equal(clip, music.clip.name);
         Assert.Equal(1f, Alpha("Canvas/BattleManager"));
         Transform player = Anchor(TopicNames.PlayerTransformReferenceRequest).transform;
         Transform model = repo.player.diamonst.transform;
@@ -140,7 +145,7 @@ public class ArDuelTests
         GameRun.Input("wait 0.6");
         Assert.NotNull(Host.Find("UserDefinedTarget-1"));
         GameRun.Input("wait 0.4");
-        Assert.Equal(1f, Alpha(Main + "fightCanvasGroup"));
+        Assert.Equal(1f, Alpha(Prescene + "fightCanvasGroup"));
         Assert.Empty(Host.exceptions);
     }
 
@@ -189,9 +194,12 @@ public class ArDuelTests
 
     #region NEW TARGET
     [Fact]
-    public void ANewTargetParksTheModelsFreezesTheTimerAndReattachesThem()
+    public void ANewTargetWaitsForTheDuelThenParksTheModelsFreezesTheTimerAndReattachesThem()
     {
         EnterArDuel();
+        GameRun.Input("click " + Main + "OptionsModule/labelButton", "wait 1", "click " + Options + "newTargetBtn",
+            "click " + Main + "OptionsModule/labelButton", "wait 1");
+        Assert.Equal(UdtInstance.first, UDTScaleHierarchyFixer.udtType);
         BattleRepo repo = ToChoice();
         Image timeBar = repo.uIButtons.centralButton.timeBar;
         GameRun.Input("click " + Main + "OptionsModule/labelButton", "wait 1", "click " + Options + "newTargetBtn", "quality none", "wait 0.5");

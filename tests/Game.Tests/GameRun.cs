@@ -14,9 +14,9 @@ public static class GameRun
     public static string SaveFolder { get; private set; }
 
     /// <summary>
-    /// Boots a new game; with _save, the save file holds it first. Runs until the main menu is up.
+    /// Boots a new game; with _save, the save file holds it first. Runs _seconds, by default until the main menu is up.
     /// </summary>
-    public static void Start(SensibleData _save = null, bool _newFolder = true)
+    public static void Start(SensibleData _save = null, bool _newFolder = true, float _seconds = 2f)
     {
         Host.Reset();
         Vuforia.VuforiaHost.Reset();
@@ -33,7 +33,7 @@ public static class GameRun
             File.WriteAllText(Path.Combine(SaveFolder, "sensibleData.json"), JsonUtility.ToJson(_save));
         Scenes.Register();
         Host.Boot(0);
-        Host.RunFor(2f);
+        Host.RunFor(_seconds);
     }
 
     /// <summary>

@@ -216,6 +216,9 @@ public class StartTests
         GameRun.Player.localData.duelWon = 7;
         Host.Quit();
         Assert.True(File.Exists(Path.Combine(GameRun.SaveFolder, "sensibleData.json")));
+        // A quit in the first frames, before the save is read, leaves it as it was.
+        GameRun.Start(null, false, 0.03f);
+        Host.Quit();
 
         GameRun.Start(null, false);
         Assert.Equal("Dee", GameRun.Get<Text>(Menu + "ProfileModule/textComponent").text);
