@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Repos;
 using UnityEngine;
 using UnityEngine.UI;
@@ -78,11 +77,9 @@ public static partial class Scenes
     /// </summary>
     static void ScreenCamera()
     {
-        GameObject go = Obj("Camera");
-        go.tag = "MainCamera";
-        Camera camera = go.AddComponent<Camera>();
+        Camera camera = Camera();
         float focal = Screen.height * 0.5f / (float)Math.Tan(camera.fieldOfView * Mathf.Deg2Rad * 0.5f);
-        go.transform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, -focal);
+        camera.transform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, -focal);
     }
     #endregion
 
@@ -260,12 +257,8 @@ public static partial class Scenes
 
     static Gesture MakeGesture(Transform _parent, GestureType _name, Gesture.GestureType _type, Vector3 _position, BattleManager _battle)
     {
-        GameObject go = Obj(_name.ToString(), _parent);
+        GameObject go = Group(_parent, _name.ToString(), false).gameObject;
         go.transform.position = _position;
-        CanvasGroup group = go.AddComponent<CanvasGroup>();
-        group.alpha = 0f;
-        group.interactable = false;
-        group.blocksRaycasts = false;
         if (_type != Gesture.GestureType.Sight)
             go.AddComponent<LineRenderer>();
         Gesture gesture = go.AddComponent<Gesture>();
@@ -282,26 +275,6 @@ public static partial class Scenes
         go.AddComponent<Image>();
         go.AddComponent<CircleCollider2D>().radius = _radius;
         go.AddComponent<GestureCollider>();
-    }
-    #endregion
-
-    #region INSPECTOR
-    /// <summary>
-    /// Sets a serialized field that the component does not expose (protected or private), as the
-    /// Inspector does, e.g. Set(battleManager, "mainCanvasGroup", group).
-    /// </summary>
-    static void Set(Component _component, string _field, object _value)
-    {
-        for (Type t = _component.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo field = t.GetField(_field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(_component, _value);
-                return;
-            }
-        }
-        throw new ArgumentException(_component.GetType().Name + " has no field " + _field);
     }
     #endregion
 }

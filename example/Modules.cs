@@ -225,14 +225,12 @@ public static partial class Scenes
     /// </summary>
     static void ProfileInfo(Transform _parent)
     {
-        GameObject go = Obj("ProfileInfoModule", _parent);
+        CanvasGroup group = Group(_parent, "ProfileInfoModule", false);
+        GameObject go = group.gameObject;
         ProfileInfoModuleManager manager = go.AddComponent<ProfileInfoModuleManager>();
         ProfileInfoModuleRepo repo = go.AddComponent<ProfileInfoModuleRepo>();
         manager.profileInfoModuleRepo = repo;
-        repo.canvasGroup = go.AddComponent<CanvasGroup>();
-        repo.canvasGroup.alpha = 0f;
-        repo.canvasGroup.interactable = false;
-        repo.canvasGroup.blocksRaycasts = false;
+        repo.canvasGroup = group;
         repo.playerName = Txt(go.transform, "playerName");
         repo.customizeButton = Btn(go.transform, "customizeButton");
         repo.backButton = Btn(go.transform, "backButton");

@@ -82,9 +82,9 @@ public static partial class Scenes
         sounds.channels = new[] { sounds.gameObject.AddComponent<AudioSource>(), sounds.gameObject.AddComponent<AudioSource>() };
         sounds.sounds = new List<AudioClip> { Clip("Confirm", 0.5f), Clip("Click", 0.2f) };
 
-        Persistent<UtilitiesGen>("Utilities");
-        GameObject.FindObjectOfType<UtilitiesGen>().gameObject.AddComponent<UtilitiesUi>();
-        GameObject.FindObjectOfType<UtilitiesGen>().gameObject.AddComponent<Utilities3D>();
+        GameObject utilities = Persistent<UtilitiesGen>("Utilities").gameObject;
+        utilities.AddComponent<UtilitiesUi>();
+        utilities.AddComponent<Utilities3D>();
         Persistent<DataManager>("DataManager");
         Persistent<SceneController>("SceneController");
 
@@ -237,12 +237,12 @@ public static partial class Scenes
 
     static Scrollbar Bar(Transform _parent, string _name) => Obj(_name, _parent).AddComponent<Scrollbar>();
 
-    static void Camera(string _name = "Camera")
+    static Camera Camera(string _name = "Camera")
     {
         GameObject go = Obj(_name);
         go.tag = "MainCamera";
-        go.AddComponent<Camera>();
         go.transform.position = new Vector3(0, 1, -10);
+        return go.AddComponent<Camera>();
     }
 
     static void Events() => Obj("EventSystem").AddComponent<EventSystem>();

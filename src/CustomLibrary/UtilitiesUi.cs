@@ -203,17 +203,11 @@ namespace CustomLibrary
                 if (!IsTurn(scaleTurns, _transform, _turn) || _transform == null)
                     yield break;
             }
+            // The scale out after the stay is a scaling out, which ends the turn itself.
             if (_scaleOut > 0f)
             {
-                yield return new WaitForSeconds(_stay);
-                if (!IsTurn(scaleTurns, _transform, _turn) || _transform == null)
-                    yield break;
-                while (!ScaleStep(_transform, full, 0f, _scaleOut))
-                {
-                    yield return null;
-                    if (!IsTurn(scaleTurns, _transform, _turn) || _transform == null)
-                        yield break;
-                }
+                yield return ScalingOutCO(_transform, _stay, _scaleOut, _turn);
+                yield break;
             }
             EndTurn(scaleTurns, _transform, _turn);
         }
@@ -428,8 +422,7 @@ namespace CustomLibrary
             CanvasGroup group = _object.GetComponent<CanvasGroup>();
             if (group != null)
                 return group;
-            Graphic graphic = _object.GetComponent<Graphic>();
-            return graphic != null ? graphic : null;
+            return _object.GetComponent<Graphic>();
         }
 
         static float GetAlpha(Component _holder)

@@ -5,14 +5,12 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    /// <summary>An event on a clip's timeline: at time (seconds) the engine calls functionName on the
-    /// animator's scripts (AnimationEventHandler when functionName is empty).</summary>
+    /// <summary>An event on a clip's timeline: at time (seconds) the engine calls AnimationEventHandler on the
+    /// animator's scripts.</summary>
     public class AnimationEvent
     {
         public float time;
-        public string functionName = "";
         public string stringParameter = "";
-        public float floatParameter;
         public int intParameter;
         public Object objectReferenceParameter;
     }
@@ -33,11 +31,7 @@ namespace UnityEngine
 
         public float length { get { return m_Length; } set { m_Length = value; } }
 
-        public AnimationEvent[] events
-        {
-            get { return m_Events.ToArray(); }
-            set { m_Events.Clear(); if (value != null) m_Events.AddRange(value); }
-        }
+        public AnimationEvent[] events { get { return m_Events.ToArray(); } }
 
         public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
     }
@@ -161,37 +155,19 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The project's clips name no function: each event goes to AnimationEventHandler(AnimationEvent).</summary>
         void Dispatch(AnimationEvent e)
         {
-            string function = string.IsNullOrEmpty(e.functionName) ? "AnimationEventHandler" : e.functionName;
             bool received = false;
             foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
             {
-                MethodInfo m = FindReceiver(mb.GetType(), function);
+                MethodInfo m = mb.GetType().GetMethod("AnimationEventHandler", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                    null, new[] { typeof(AnimationEvent) }, null);
                 if (m == null) continue;
                 received = true;
-                ParameterInfo[] ps = m.GetParameters();
-                object arg = null;
-                if (ps.Length == 1)
-                {
-                    Type pt = ps[0].ParameterType;
-                    arg = pt == typeof(AnimationEvent) ? e
-                        : pt == typeof(string) ? e.stringParameter
-                        : pt == typeof(int) ? e.intParameter
-                        : pt == typeof(float) ? (object)e.floatParameter
-                        : (object)e.objectReferenceParameter;
-                }
-                Engine.Call(m, mb, ps.Length == 1 ? new[] { arg } : null);
+                Engine.Call(m, mb, new object[] { e });
             }
-            if (!received) Debug.LogError("AnimationEvent '" + function + "' on animation '" + m_State + "' has no receiver!");
-        }
-
-        static MethodInfo FindReceiver(Type type, string name)
-        {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (m.Name == name && m.GetParameters().Length <= 1) return m;
-            return null;
+            if (!received) Debug.LogError("AnimationEvent 'AnimationEventHandler' on animation '" + m_State + "' has no receiver!");
         }
     }
 }

@@ -42,8 +42,7 @@ namespace UnityEngine
         static void Collect<T>(Transform t, bool includeInactive, List<T> list)
         {
             if (!includeInactive && !t.gameObject.activeInHierarchy) return;
-            foreach (Component c in t.gameObject.components)
-                if (c is T x && !c.destroyed) list.Add(x);
+            list.AddRange(t.gameObject.GetComponents<T>());
             foreach (Transform child in t.children.ToArray())
                 Collect(child, includeInactive, list);
         }
@@ -63,8 +62,7 @@ namespace UnityEngine
             for (Transform t = go.tr; !(t is null); t = t.parentT)
             {
                 if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.gameObject.components)
-                    if (c is T x && !c.destroyed) list.Add(x);
+                list.AddRange(t.gameObject.GetComponents<T>());
             }
             return list.ToArray();
         }

@@ -119,11 +119,7 @@ namespace UnityEngine
 
         internal static void WakeTree(GameObject go)
         {
-            foreach (Component c in go.components.ToArray())
-            {
-                if (go.destroyed || !go.activeInHierarchy) return;
-                c.Wake();
-            }
+            if (!WakeComponents(go)) return;
             foreach (Transform t in go.tr.children.ToArray())
                 if (t.go.activeSelf && !t.go.destroyed) WakeTree(t.go);
         }
@@ -141,13 +137,19 @@ namespace UnityEngine
         {
             foreach (GameObject go in built)
             {
-                if (go.destroyed || go.isAsset) continue;
-                foreach (Component c in go.components.ToArray())
-                {
-                    if (go.destroyed || !go.activeInHierarchy) break;
-                    c.Wake();
-                }
+                if (!go.destroyed && !go.isAsset) WakeComponents(go);
             }
+        }
+
+        /// <summary>Wakes the object's components in order while it stays active; false once it is not.</summary>
+        static bool WakeComponents(GameObject go)
+        {
+            foreach (Component c in go.components.ToArray())
+            {
+                if (go.destroyed || !go.activeInHierarchy) return false;
+                c.Wake();
+            }
+            return true;
         }
 
         internal static void DestroyNow(Object obj)
@@ -244,7 +246,7 @@ namespace UnityEngine
             return found;
         }
 
-        internal static object SendMessage(MonoBehaviour target, string name)
+        internal static object SendMessage(object target, string name)
         {
             MethodInfo m = FindMessage(target.GetType(), name);
             return m == null ? null : Call(m, target, null);
@@ -271,9 +273,9 @@ namespace UnityEngine
 
         // ---- the frame loop ----
 
-        static bool Runs(MonoBehaviour mb)
+        static bool Runs(Behaviour b)
         {
-            return !mb.destroyed && mb.awoken && mb.enabled && !mb.go.isAsset && mb.go.activeInHierarchy;
+            return !b.destroyed && b.awoken && b.enabled && !b.go.isAsset && b.go.activeInHierarchy;
         }
 
         internal static void Frame(float dt)
@@ -298,7 +300,7 @@ namespace UnityEngine
             Coroutines.Tick();
             foreach (Component c in snapshot)
             {
-                if (c is Behaviour b && !b.destroyed && b.awoken && b.enabled && !b.go.isAsset && b.go.activeInHierarchy)
+                if (c is Behaviour b && Runs(b))
                 {
                     try { b.OnEngineFrame(); }
                     catch (Exception e) { LogException(e); }

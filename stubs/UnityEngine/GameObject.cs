@@ -62,9 +62,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            foreach (Component c in components)
-                if (c is T t && !c.destroyed) return t;
-            return default(T);
+            return GetComponent(typeof(T)) is T t ? t : default(T);
         }
 
         public Component GetComponent(Type type)
@@ -114,24 +112,11 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>An active GameObject by name, or by a path from a root ("A/B/C").</summary>
+        /// <summary>An active GameObject by name.</summary>
         public static GameObject Find(string name)
         {
-            string path = name.TrimStart('/');
             foreach (GameObject go in Engine.LiveGameObjects())
-            {
-                if (path.IndexOf('/') < 0)
-                {
-                    if (go.name == path) return go;
-                }
-                else if (go.tr.parentT is null)
-                {
-                    int cut = path.IndexOf('/');
-                    if (go.name != path.Substring(0, cut)) continue;
-                    Transform t = go.tr.Find(path.Substring(cut + 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-            }
+                if (go.name == name) return go;
             return null;
         }
     }

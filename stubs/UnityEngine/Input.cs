@@ -84,7 +84,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get { return Engine.deltaTime; } }
         public static float time { get { return (float)Engine.time; } }
-        public static int frameCount { get { return Engine.frameCount; } }
     }
 
     /// <summary>A phone screen in portrait.</summary>

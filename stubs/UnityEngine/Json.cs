@@ -114,14 +114,9 @@ namespace UnityEngine
             if (t == typeof(string))
                 return kind == JsonValueKind.String ? el.GetString() : kind == JsonValueKind.Null ? "" : existing;
             if (t == typeof(bool))
-                return kind == JsonValueKind.True ? true : kind == JsonValueKind.False ? false
-                    : kind == JsonValueKind.Number ? el.GetDouble() != 0 : existing;
+                return kind == JsonValueKind.True ? true : kind == JsonValueKind.False ? false : existing;
             if (t.IsEnum)
-            {
-                if (kind == JsonValueKind.Number) return Enum.ToObject(t, el.TryGetInt64(out long n) ? n : (long)el.GetDouble());
-                if (kind == JsonValueKind.String && Enum.TryParse(t, el.GetString(), true, out object e)) return e;
-                return existing;
-            }
+                return kind == JsonValueKind.Number ? Enum.ToObject(t, el.TryGetInt64(out long n) ? n : (long)el.GetDouble()) : existing;
             if (t.IsPrimitive)
             {
                 if (kind != JsonValueKind.Number) return existing;

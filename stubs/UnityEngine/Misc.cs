@@ -91,8 +91,6 @@ namespace UnityEngine
             if (asset is GameObject go) Host.MakeAsset(go);
         }
 
-        internal static bool IsRegistered(Object asset) { return s_Assets.ContainsValue(asset); }
-
         /// <summary>What the host registered under that name, or null.</summary>
         public static Object Load(string path)
         {
@@ -118,11 +116,8 @@ namespace UnityEngine
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
             Engine.Fill(so, 0);
-            foreach (string message in new[] { "Awake", "OnEnable" })
-            {
-                System.Reflection.MethodInfo m = Engine.FindMessage(type, message);
-                if (m != null) Engine.Call(m, so, null);
-            }
+            Engine.SendMessage(so, "Awake");
+            Engine.SendMessage(so, "OnEnable");
             return so;
         }
     }

@@ -95,33 +95,17 @@ namespace UnityEngine
     {
         [SerializeField] bool m_Enabled = true;
         [SerializeField] Material[] m_Materials = new Material[0];
-        bool m_Instanced;
 
         /// <summary>Whether it draws (the renderer's own switch).</summary>
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
-        /// <summary>Instance copies of the shared materials, made on first access.</summary>
-        public Material[] materials
-        {
-            get
-            {
-                if (!m_Instanced)
-                {
-                    m_Materials = Array.ConvertAll(m_Materials, m => m == null ? null : new Material(m) { name = m.name + " (Instance)" });
-                    m_Instanced = true;
-                }
-                return (Material[])m_Materials.Clone();
-            }
-        }
+        /// <summary>A copy of the material array (the project only counts it).</summary>
+        public Material[] materials { get { return (Material[])m_Materials.Clone(); } }
 
         public Material[] sharedMaterials
         {
             get { return (Material[])m_Materials.Clone(); }
-            set
-            {
-                m_Materials = value == null ? new Material[0] : (Material[])value.Clone();
-                m_Instanced = false;
-            }
+            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
         }
 
         public Material sharedMaterial

@@ -18,11 +18,7 @@ namespace UnityEngine
         public Quaternion localRotation { get { return lr; } set { lr = value; } }
         public Vector3 localScale { get { return ls; } set { ls = value; } }
 
-        public Vector3 localEulerAngles
-        {
-            get { return lr.eulerAngles; }
-            set { lr = Quaternion.Euler(value); }
-        }
+        public Vector3 localEulerAngles { set { lr = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -126,16 +122,12 @@ namespace UnityEngine
 
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) lr = lr * q;
-            else rotation = q * rotation;
-        }
+        public void Rotate(Vector3 eulers, Space relativeTo) { Rotate(Quaternion.Euler(eulers), relativeTo); }
 
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        public void Rotate(Vector3 axis, float angle, Space relativeTo) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
+
+        void Rotate(Quaternion q, Space relativeTo)
         {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self) lr = lr * q;
             else rotation = q * rotation;
         }

@@ -46,7 +46,7 @@ namespace Vuforia
         public class GenericVuforiaConfiguration
         {
             [SerializeField] bool delayedInitialization;
-            public bool DelayedInitialization { get { return delayedInitialization; } set { delayedInitialization = value; } }
+            public bool DelayedInitialization { get { return delayedInitialization; } }
         }
 
         sealed class DefaultConfiguration : VuforiaAbstractConfiguration { }

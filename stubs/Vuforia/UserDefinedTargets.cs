@@ -41,14 +41,10 @@ namespace Vuforia
     public class TrackableSource
     {
         internal readonly string TargetName;
-        internal readonly float SceneSizeWidth;
-        internal readonly ImageTargetBuilder.FrameQuality Quality;
 
-        internal TrackableSource(string targetName, float sceneSizeWidth, ImageTargetBuilder.FrameQuality quality)
+        internal TrackableSource(string targetName)
         {
             TargetName = targetName;
-            SceneSizeWidth = sceneSizeWidth;
-            Quality = quality;
         }
     }
 
@@ -86,7 +82,7 @@ namespace Vuforia
 
         public void BuildNewTarget(string targetName, float sceneSizeWidth)
         {
-            var source = new TrackableSource(targetName, sceneSizeWidth, VuforiaHost.frameQuality);
+            var source = new TrackableSource(targetName);
             foreach (Registration r in LiveRegistrations())
                 r.handler.OnNewTrackableSource(source);
         }
@@ -116,7 +112,6 @@ namespace Vuforia
     {
         public bool IsActive { get; private set; }
         public bool Start() { IsActive = true; return true; }
-        public void Stop() { IsActive = false; }
     }
 
     public class TrackerManager

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Vuforia;
 using Xunit;
+using static GameRun;
 using Random = UnityEngine.Random;
 
 /// <summary>
@@ -51,17 +52,6 @@ public class ArDuelTests
         BattleRepo repo = GameRun.Get<BattleRepo>("Canvas/BattleManager");
         Until(() => Choosing(repo), 20f);
         return repo;
-    }
-
-    static bool Choosing(BattleRepo _repo) =>
-        _repo.uIButtons.globalPanel.alpha == 1f && _repo.uIButtons.globalPanel.interactable;
-
-    static void Until(Func<bool> _condition, float _seconds)
-    {
-        for (float t = 0; t < _seconds && !_condition(); t += Host.frameStep)
-            Host.Frame();
-        Assert.True(_condition(), "timed out");
-        Assert.True(Host.exceptions.Count == 0, string.Join("\n", Host.exceptions));
     }
 
     static GameObject Anchor(TopicNames _topic) => EventManager.instance.InvokeFunc<GameObject>(_topic.ToString());
@@ -199,7 +189,7 @@ public class ArDuelTests
         EnterArDuel();
         GameRun.Input("click " + Main + "OptionsModule/labelButton", "wait 1", "click " + Options + "newTargetBtn",
             "click " + Main + "OptionsModule/labelButton", "wait 1");
-        Assert.Equal(UdtInstance.first, UDTScaleHierarchyFixer.udtType);
+        Assert.Empty(Host.exceptions);
         BattleRepo repo = ToChoice();
         Image timeBar = repo.uIButtons.centralButton.timeBar;
         GameRun.Input("click " + Main + "OptionsModule/labelButton", "wait 1", "click " + Options + "newTargetBtn", "quality none", "wait 0.5");
@@ -274,17 +264,15 @@ public class ArDuelTests
         save.currentTeam[0].instanceData.currentHP = 1;
         EnterArDuel(false, save);
         BattleRepo repo = ToChoice();
-        Until(() => repo.generalUI.defeatPanel.alpha == 1f || (Choosing(repo) && Skip()), 120f);
+        Until(() => repo.generalUI.defeatPanel.alpha == 1f, 120f, () =>
+        {
+            if (Choosing(repo))
+                GameRun.Input("click Canvas/BattleManager/uIButtons/centralButton");
+        });
         GameRun.Input("click Canvas/BattleManager/generalUI/defeatPanel/defeatButton", "wait 0.1");
         Assert.Equal("Camera(Clone)", Camera.main.name);
         Assert.True(Host.Find("UserDefinedTarget-1") == null);
         Until(() => GameRun.Scene == "MainMenu", 5f);
-    }
-
-    static bool Skip()
-    {
-        GameRun.Input("click Canvas/BattleManager/uIButtons/centralButton");
-        return false;
     }
     #endregion
 

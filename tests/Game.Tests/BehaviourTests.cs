@@ -40,21 +40,16 @@ public class BehaviourTests
             Host.Frame();
     }
 
-    static GlobalRepo Repo => GameObject.FindGameObjectWithTag("GlobalRepo").GetComponent<GlobalRepo>();
-
     /// <summary>
     /// A monster model as the duel spawns it: the prefab's copy with its Monster data.
     /// </summary>
     static Monster Spawn(int _baseId, Transform _space)
     {
-        GameObject model = UnityEngine.Object.Instantiate(Repo.allMonster[_baseId].myModel, _space);
+        GameObject model = UnityEngine.Object.Instantiate(GameRun.Global.allMonster[_baseId].myModel, _space);
         Monster monster = model.AddComponent<Monster>();
-        monster.data = Repo.allMonster[_baseId].monsterRepoData;
+        monster.data = GameRun.Global.allMonster[_baseId].monsterRepoData;
         return monster;
     }
-
-    static string FirstMove(int _baseId) =>
-        Repo.allMoves[(int)Repo.allMonster[_baseId].monsterRepoData.generalData.moves[0].move].moveRepoData.moveName;
     #endregion
 
     #region SPINNING AND GLOWING
@@ -279,14 +274,14 @@ public class BehaviourTests
         battleRepo.enemy.diamonst = Spawn(1, enemySpace);
         Host.Frame();
 
-        battleRepo.player.diamonst.GetComponent<Animator>().Play(FirstMove(0));
+        battleRepo.player.diamonst.GetComponent<Animator>().Play(GameRun.MoveName(0, 0));
         Host.RunFor(0.4f);
         Assert.Null(battleRepo.enemy.diamonst.transform.Find("HitParticle(Clone)"));
         Host.RunFor(0.2f);
         Assert.NotNull(battleRepo.enemy.diamonst.transform.Find("HitParticle(Clone)"));
         Assert.Null(battleRepo.player.diamonst.transform.Find("HitParticle(Clone)"));
 
-        battleRepo.enemy.diamonst.GetComponent<Animator>().Play(FirstMove(1));
+        battleRepo.enemy.diamonst.GetComponent<Animator>().Play(GameRun.MoveName(1, 0));
         Host.RunFor(0.6f);
         Assert.NotNull(battleRepo.player.diamonst.transform.Find("HitParticle(Clone)"));
         Assert.Empty(Host.exceptions);
@@ -300,7 +295,7 @@ public class BehaviourTests
         monster.transform.position = new Vector3(5, 0, 0);
         Host.Frame();
 
-        monster.GetComponent<Animator>().Play(FirstMove(2));
+        monster.GetComponent<Animator>().Play(GameRun.MoveName(2, 0));
         Host.RunFor(0.6f);
         Transform spawnPoint = monster.transform.Find("New Game Object");
         Assert.Equal(new Vector3(5, 0, 2), spawnPoint.position);
@@ -309,7 +304,7 @@ public class BehaviourTests
         Assert.True(spawnPoint == null);
 
         Animator animator = monster.GetComponent<Animator>();
-        AnimationClip move = Array.Find(animator.runtimeAnimatorController.animationClips, c => c.name == FirstMove(2));
+        AnimationClip move = Array.Find(animator.runtimeAnimatorController.animationClips, c => c.name == GameRun.MoveName(2, 0));
         AnimationClip cheer = new AnimationClip { name = "Cheer", length = 1f };
         cheer.AddEvent(new AnimationEvent { time = 0.2f, intParameter = 1, stringParameter = "Cheer",
             objectReferenceParameter = move.events[0].objectReferenceParameter });
@@ -366,15 +361,15 @@ public class BehaviourTests
 
         FillSensData fill = new GameObject("FillSensData").AddComponent<FillSensData>();
         fill.playerSensDataRef = player;
-        fill.scriptables = new[] { Repo.allMonster[4], Repo.allMonster[5] };
-        Repo.allMonster[4].monsterRepoData.instanceData.currentHP = 3;
+        fill.scriptables = new[] { GameRun.Global.allMonster[4], GameRun.Global.allMonster[5] };
+        GameRun.Global.allMonster[4].monsterRepoData.instanceData.currentHP = 3;
         Host.RunEditorValidate(fill);
 
         MonsterData first = player.localData.boxes[0].slotNumber[0];
-        Assert.Same(Repo.allMonster[4].monsterRepoData, first);
+        Assert.Same(GameRun.Global.allMonster[4].monsterRepoData, first);
         Assert.Equal(first.generalData.stats[9].value, first.instanceData.currentHP);
         Assert.Equal(first.generalData.stats[7].value, first.instanceData.currentMana);
-        Assert.Same(Repo.allMonster[5].monsterRepoData, player.localData.boxes[0].slotNumber[1]);
+        Assert.Same(GameRun.Global.allMonster[5].monsterRepoData, player.localData.boxes[0].slotNumber[1]);
         Assert.Equal((MonsterNames)2, player.localData.boxes[0].slotNumber[2].monsterName);
     }
 

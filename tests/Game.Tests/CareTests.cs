@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameRun;
 
 /// <summary>
 /// Jobs 14 (AR care) and 15 (screen care): the monster on its anchor, taps for care or move animations,
@@ -136,10 +137,4 @@ public class CareTests
         Assert.Empty(Host.exceptions);
     }
     #endregion
-
-    static string MoveName(int _monster, int _move)
-    {
-        GlobalRepo repo = GameObject.FindGameObjectWithTag("GlobalRepo").GetComponent<GlobalRepo>();
-        return repo.allMoves[(int)repo.allMonster[_monster].monsterRepoData.generalData.moves[_move].move].moveRepoData.moveName;
-    }
 }

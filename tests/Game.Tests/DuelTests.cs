@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static GameRun;
 using Random = UnityEngine.Random;
 
 /// <summary>
@@ -24,8 +25,6 @@ public class DuelTests
     static Enemy Foe => GameObject.FindGameObjectWithTag("Enemy").GetComponent<Enemy>();
 
     static BattleRepo Repo => GameRun.Get<BattleRepo>("Canvas/BattleManager");
-
-    static GlobalRepo Global => GameObject.FindGameObjectWithTag("GlobalRepo").GetComponent<GlobalRepo>();
 
     static Sprite Portrait(MonsterData _monster) => Global.allMonster[_monster.generalData.info.baseId].myPortrait;
 
@@ -54,9 +53,6 @@ public class DuelTests
         return repo;
     }
 
-    static bool Choosing(BattleRepo _repo) =>
-        _repo.uIButtons.globalPanel.alpha == 1f && _repo.uIButtons.globalPanel.interactable;
-
     /// <summary>
     /// Confirms a move (or a skip), runs the input (a gesture) and the turn; returns the attack lines shown.
     /// </summary>
@@ -81,17 +77,6 @@ public class DuelTests
         string line = _repo.bottomPanelAttack.text;
         if (_repo.bottomPanelAttack.transform.parent.GetComponent<CanvasGroup>().alpha > 0f && (_said.Count == 0 || _said[_said.Count - 1] != line))
             _said.Add(line);
-    }
-
-    static void Until(Func<bool> _condition, float _seconds, Action _eachFrame = null)
-    {
-        for (float t = 0; t < _seconds && !_condition(); t += Host.frameStep)
-        {
-            Host.Frame();
-            _eachFrame?.Invoke();
-        }
-        Assert.True(_condition(), "timed out");
-        Assert.Empty(Host.exceptions);
     }
 
     static MonsterData Monster(MonsterNames _name, Action<MonsterData> _tweak = null)

@@ -72,4 +72,33 @@ public static class GameRun
     public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
     public static PlayerSensDatas Player => GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerSensDatas>();
+
+    public static GlobalRepo Global => GameObject.FindGameObjectWithTag("GlobalRepo").GetComponent<GlobalRepo>();
+
+    /// <summary>
+    /// The name of move _move of monster _monster (its base id) in the GlobalRepo.
+    /// </summary>
+    public static string MoveName(int _monster, int _move) =>
+        Global.allMoves[(int)Global.allMonster[_monster].monsterRepoData.generalData.moves[_move].move].moveRepoData.moveName;
+
+    /// <summary>
+    /// Runs frames until the condition holds (running _eachFrame after each), at most _seconds; then
+    /// asserts it holds and nothing threw.
+    /// </summary>
+    public static void Until(Func<bool> _condition, float _seconds, Action _eachFrame = null)
+    {
+        for (float t = 0; t < _seconds && !_condition(); t += Host.frameStep)
+        {
+            Host.Frame();
+            _eachFrame?.Invoke();
+        }
+        Assert.True(_condition(), "timed out");
+        Assert.True(Host.exceptions.Count == 0, string.Join("\n", Host.exceptions));
+    }
+
+    /// <summary>
+    /// The duel waits for the player's choice: the move buttons are shown and usable.
+    /// </summary>
+    public static bool Choosing(BattleRepo _repo) =>
+        _repo.uIButtons.globalPanel.alpha == 1f && _repo.uIButtons.globalPanel.interactable;
 }

@@ -22,23 +22,24 @@ public class StartTests
     [Fact]
     public void BootShowsTheSplashProgressThenTheMainMenu()
     {
-        Host.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        Scenes.Register();
-        Host.Boot(0);
+        GameRun.Start(null, true, 0f);
         Image bar = GameRun.Get<Image>("Splash/progressBarImage");
         Text text = GameRun.Get<Text>("Splash/progressBarText");
         float seen = 0f;
+        string said = null;
         for (int i = 0; i < 10 && GameRun.Scene == "Preloading"; i++)
         {
             Host.Frame();
-            if (bar != null && bar.fillAmount > 0f && bar.fillAmount < 1f)
+            if (bar.fillAmount > 0f && bar.fillAmount < 1f)
+            {
                 seen = bar.fillAmount;
+                said = text.text;
+            }
         }
         Assert.True(seen > 0f, "the bar never moved");
+        Assert.Equal(Mathf.RoundToInt(seen * 100f) + "%", said);
         Assert.Equal("MainMenu", GameRun.Scene);
         Assert.Empty(Host.exceptions);
-        Assert.NotNull(text);
     }
 
     [Fact]

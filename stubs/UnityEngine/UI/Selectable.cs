@@ -94,52 +94,22 @@ namespace UnityEngine.UI
     public class Scrollbar : Selectable
     {
         [SerializeField] float m_Value;
-        [SerializeField] int m_NumberOfSteps;
 
-        /// <summary>Clamped to 0..1, and rounded to a step when numberOfSteps is above 1.</summary>
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = value < 0f ? 0f : (value > 1f ? 1f : value);
-                if (m_NumberOfSteps > 1)
-                    v = (float)Math.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1);
-                m_Value = v;
-            }
-        }
-
-        public int numberOfSteps
-        {
-            get { return m_NumberOfSteps; }
-            set { m_NumberOfSteps = value; this.value = m_Value; }
-        }
+        /// <summary>Clamped to 0..1.</summary>
+        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
     }
 
     public class Slider : Selectable
     {
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] float m_Value;
 
         public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; this.value = m_Value; } }
 
-        /// <summary>Clamped to minValue..maxValue, and rounded when wholeNumbers.</summary>
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = value;
-                if (v < m_MinValue) v = m_MinValue;
-                else if (v > m_MaxValue) v = m_MaxValue;
-                if (m_WholeNumbers) v = (float)Math.Round(v);
-                m_Value = v;
-            }
-        }
+        /// <summary>Clamped to minValue..maxValue.</summary>
+        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); } }
     }
 
     /// <summary>The host types with <c>inputField.text = "..."</c>; textComponent shows the typed text.</summary>
