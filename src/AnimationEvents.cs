@@ -39,13 +39,12 @@ public class AnimationEvents : MonoBehaviour {
     {
         if (target == 1)
         {
-            // In the TeamBuilder scene the effect is spawned twice on targetOnMyself, because the
-            // unconditional Instantiate below also runs.
+            // The effect is spawned once on targetOnMyself, in the TeamBuilder scene too.
             if (SceneController.GetSceneName() == SceneNames.TeamBuilder.ToString())
             {
                 Instantiate(particle, targetOnMyself);
             }
-            Instantiate(particle, targetOnMyself);
+            else Instantiate(particle, targetOnMyself);
         }
         else if (target == 2)
         {

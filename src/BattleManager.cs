@@ -41,8 +41,8 @@ public class BattleManager : GeneralUIManager
     /// </summary>
     bool diamonstReplacementInputSent;
     /// <summary>
-    /// Once true, the defeat panel is not shown again and FightPhaseCO stops before starting
-    /// another turn.
+    /// Set once a defeat or a victory is confirmed. Once true, the defeat panel is not shown again,
+    /// no end is counted again and FightPhaseCO stops before starting another turn.
     /// </summary>
     bool duelIsFinished;
 
@@ -331,11 +331,12 @@ public class BattleManager : GeneralUIManager
     void SetOverlay() { canvas.renderMode = RenderMode.ScreenSpaceOverlay; }
 
     /// <summary>
-    /// Keys are the MonsterData objects, so this must run only once, after both first creatures
-    /// exist. A duplicate key would throw.
+    /// Keys are the MonsterData objects of the two fielded creatures, so this runs once both first
+    /// creatures exist and again whenever one of them is replaced.
     /// </summary>
     void InitializeDictionaries()
     {
+        monsterBuffDictionary.Clear();
         monsterBuffDictionary.Add(battleRepo.player.diamonst.data, buffLevelPlayer);
         monsterBuffDictionary.Add(battleRepo.enemy.diamonst.data, buffLevelEnemy);
     }
@@ -1269,6 +1270,7 @@ public class BattleManager : GeneralUIManager
         if (battleRepo.enemy.diamonst.data.instanceData.currentHP <= 0)
         {
             yield return CheckEndOrReplaceDiamonstCO_EnemyAI();
+            yield break;
         }
         else
         {
@@ -1360,7 +1362,7 @@ public class BattleManager : GeneralUIManager
             }
         }
 
-        // Mana is deducted in both branches, including when the creature had fainted.
+        // Mana is deducted only for a move that was used; a fainted creature's move is not.
         battleRepo.enemy.diamonst.data.instanceData.currentMana -= _move.manaCost;
         battleRepo.enemy.diamonstPanel.currentManaValue.text = battleRepo.enemy.diamonst.data.instanceData.currentMana.ToString();
     }
@@ -1397,6 +1399,8 @@ public class BattleManager : GeneralUIManager
     /// </summary>
     IEnumerator CheckEndOrReplaceDiamonstCO_EnemyAI()
     {
+        // A victory already resolved is neither counted nor awaited again.
+        if (duelIsFinished) yield break;
         if (debugMode) print("Enemy is exausted\n");
 
         Animator enemyAnimator = battleRepo.enemy.diamonst.gameObject.GetComponent<Animator>();
@@ -1420,6 +1424,7 @@ public class BattleManager : GeneralUIManager
             CustomLibrary.UtilitiesUi.instance.ObjectScalingIn(battleRepo.generalUI.victoryPanel.gameObject, SCALEIN);
             yield return new WaitUntil(() => hasClicked);
             hasClicked = false;
+            duelIsFinished = true;
 
             if (battleRepo.magicArTrick.gameObject.scene.name == SceneNames.TrainingDuelAR.ToString())
             {
@@ -1430,6 +1435,7 @@ public class BattleManager : GeneralUIManager
                 EventManager.instance.Invoke(TopicNames.ClearingArDataset.ToString());
                 CustomLibrary.UtilitiesGen.instance.LoadScene(SceneNames.MainMenu);
             }
+            yield break;
         }
 
         yield return new WaitWhile(() => enemyAnimator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
@@ -1485,14 +1491,14 @@ public class BattleManager : GeneralUIManager
                 break;
             case 3:
                 // Example with intelligence 60: 100 − 60 = 40, half is 20, half again is 10,
-                // giving thresholds[1] = 30 and thresholds[2] = 10.
+                // giving move 1 the rolls up to thresholds[1] = 60 + 30 = 90 and move 2 the last 10.
                 moveThresholds[0] = (int) battleRepo.settings.enemyAI.intelligence;
 
                 int moveThreshold_1 = 100 - moveThresholds[0];
                 int moveThreshold_2 = moveThreshold_1 / 2;
                 int moveThreshold_3 = moveThreshold_2 / 2;
 
-                moveThresholds[1] = moveThreshold_2 + moveThreshold_3;
+                moveThresholds[1] = moveThresholds[0] + moveThreshold_2 + moveThreshold_3;
                 moveThresholds[2] = moveThreshold_2 - moveThreshold_3;
 
                 // This roll is 1..100, unlike the 0..100 rolls used elsewhere.
@@ -1518,16 +1524,16 @@ public class BattleManager : GeneralUIManager
 
                 break;
             case 4:
-                // Example with intelligence 60: 40 / 3 = 13 and 13 / 2 = 6, giving thresholds 19,
-                // 13 and 7.
+                // Example with intelligence 60: 40 / 3 = 13 and 13 / 2 = 6, giving bands of 19, 13
+                // and 7 rolls, so thresholds 79 and 92 end the bands of moves 1 and 2.
                 moveThresholds[0] = (int) battleRepo.settings.enemyAI.intelligence;
 
                 int threshold_1 = 100 - moveThresholds[0];
                 int threshold_2 = threshold_1 / 3;
                 int threshold_3 = threshold_2 / 2;
 
-                moveThresholds[1] = threshold_2 + threshold_3;
-                moveThresholds[2] = threshold_2;
+                moveThresholds[1] = moveThresholds[0] + threshold_2 + threshold_3;
+                moveThresholds[2] = moveThresholds[1] + threshold_2;
                 moveThresholds[3] = threshold_2 - threshold_3;
 
                 int n2 = Random.Range(1, 101);
@@ -1550,7 +1556,7 @@ public class BattleManager : GeneralUIManager
                     return Attack_EnemyAI(orderedMove[2]);
                 }
 
-                if (n2 > moveThresholds[3] && n2 <= 100)
+                if (n2 > moveThresholds[2] && n2 <= 100)
                 {
                     enemyMoveSpeed = orderedMove[3].speed;
                     return Attack_EnemyAI(orderedMove[3]);
@@ -1694,6 +1700,7 @@ public class BattleManager : GeneralUIManager
                 {
                     Debug.Log("Best move possible AI success with enough mana for the most powerful move\n");
 
+                    enemyMoveSpeed = moveMaxDamage.speed;
                     return Attack_EnemyAI(moveMaxDamage);
                 }
 
@@ -1755,7 +1762,9 @@ public class BattleManager : GeneralUIManager
                     {
                         Debug.Log("Buff evaluated with success with enough mana for the most powerful move\n");
 
-                        return BuffDebuff_EnemyAI(buffDebuffMovesAdmitted[Random.Range(0, buffDebuffMovesAdmitted.Count)]);
+                        MoveStats chosenMove = buffDebuffMovesAdmitted[Random.Range(0, buffDebuffMovesAdmitted.Count)];
+                        enemyMoveSpeed = chosenMove.speed;
+                        return BuffDebuff_EnemyAI(chosenMove);
                     }
                     Debug.Log("Buff evaluated with no success with enough mana for the most powerful move\n");
                 }
@@ -1851,7 +1860,9 @@ public class BattleManager : GeneralUIManager
                         {
                             Debug.Log(
                                 "Buff evaluated with success with enough mana for best move even next turn but not this one\n");
-                            return BuffDebuff_EnemyAI(buffDebuffMovesAdmitted[Random.Range(0, buffDebuffMovesAdmitted.Count)]);
+                            MoveStats chosenMove = buffDebuffMovesAdmitted[Random.Range(0, buffDebuffMovesAdmitted.Count)];
+                            enemyMoveSpeed = chosenMove.speed;
+                            return BuffDebuff_EnemyAI(chosenMove);
                         }
                     }
 
@@ -1925,7 +1936,9 @@ public class BattleManager : GeneralUIManager
                         if (debugMode)
                             Debug.Log("Buff evaluated with success with no mana next turn for best possible move\n");
 
-                        return BuffDebuff_EnemyAI(buffDebuffMovesAdmitted[Random.Range(0, buffDebuffMovesAdmitted.Count)]);
+                        MoveStats chosenMove = buffDebuffMovesAdmitted[Random.Range(0, buffDebuffMovesAdmitted.Count)];
+                        enemyMoveSpeed = chosenMove.speed;
+                        return BuffDebuff_EnemyAI(chosenMove);
                     }
                 }
 
@@ -2001,6 +2014,7 @@ public class BattleManager : GeneralUIManager
             battleRepo.player.diamonst = newDiamonstData;
             // Buff stages do not carry over to a new creature.
             ResetLogicBuffPlayer();
+            if (monsterBuffDictionary.Count > 0) InitializeDictionaries();
             RefreshGraphicBuffPlayer();
             InitializeMovesButtons();
             SetPlayerPanels();
@@ -2015,6 +2029,7 @@ public class BattleManager : GeneralUIManager
         {
             battleRepo.enemy.diamonst = newDiamonstData;
             ResetLogicBuffEnemy();
+            if (monsterBuffDictionary.Count > 0) InitializeDictionaries();
             RefreshGraphicBuffEnemy();
             SetEnemyPanels();
             if (!currentPhase.Equals(CombatPhase.Deploy))
@@ -2345,6 +2360,9 @@ public class BattleManager : GeneralUIManager
                 }
             }
         }
+
+        // A defeat already resolved by the player's action is neither counted nor awaited again.
+        if (duelIsFinished) yield break;
 
         // End Check
         // Check Remaining Diamonst Or Game Ending

@@ -18,11 +18,12 @@ public class FightManager : GeneralUIManager
         EventManager.instance.AddListener(TopicNames.FightRequest.ToString(), InitializaFight);
         EventManager.instance.AddListener(TopicNames.DiamonstCareInterfaceEnableRequest.ToString(), InitializaFight);
         // ARTutoCompleted has two listeners: one shows the prescene, and the other starts the
-        // prescene logic, mirroring the non-tutorial branch of InitializeUi.
+        // prescene logic and the slider, mirroring the non-tutorial branch of InitializeUi.
         EventManager.instance.AddListener(TopicNames.ARTutoCompleted.ToString(), InitializePreScene);
         EventManager.instance.AddListener(TopicNames.ARTutoCompleted.ToString(), delegate
         {
             EventManager.instance.Invoke(TopicNames.PresceneLogicInitialization.ToString());
+            EventManager.instance.Invoke(TopicNames.SliderActivation.ToString());
         });
     }
     //==================================================================//

@@ -189,7 +189,7 @@ public class Gesture : MonoBehaviour
             for (int i = 0; i < parent.childCount; i++)
             {
                 // A collider's index is its child position, counting children without a
-                // GestureCollider too; SortArray relies on this to find a child by index.
+                // GestureCollider too.
                 GestureCollider gestureCollider = parent.GetChild(i).GetComponent<GestureCollider>();
                 if (gestureCollider != null)
                 {
@@ -287,7 +287,7 @@ public class Gesture : MonoBehaviour
         int index = 0; // By default, I have the first Gesture Triggered
         if (initialHit && initialHit.collider.GetComponent<GestureCollider>())
         {
-            index = initialHit.collider.GetComponent<GestureCollider>().index;
+            index = gestureColliders.IndexOf(initialHit.collider.GetComponent<GestureCollider>());
             Debug.Log("Hit have a 'GestureCollider' component\n");
             Debug.Log("Next box is: " + transform.GetChild(index).name + "\n");
         }
@@ -493,8 +493,8 @@ public class Gesture : MonoBehaviour
 
         // Plus Time.deltaTime, means Next Frame
         current.spentSeconds = Mathf.Min(current.totalSeconds, current.spentSeconds + Time.deltaTime);
-        // With totalSecondsInverse at 0, percent is 0, so the end is placed at the previous point.
-        float percent = current.totalSecondsInverse * current.spentSeconds;
+        // A segment with no duration is drawn whole, so the end is placed at the latest point.
+        float percent = current.totalSeconds > 0 ? current.totalSecondsInverse * current.spentSeconds : 1f;
         endPoint = Vector3.Lerp(previous.position, current.position, percent);
         lineRenderer.SetPosition(index, endPoint);
 

@@ -292,7 +292,7 @@ public class MenuUiManager : GeneralUIManager
                     // is added, so later edits are picked up.
                     EventManager.instance.Invoke
                         <string, PlayerGender>(TopicNames.FirstBootCompleted.ToString(),
-                            menuTutorialUiRepo.maleFemaleClass.nameInputField.textComponent.text, currentGender);
+                            menuTutorialUiRepo.maleFemaleClass.nameInputField.text, currentGender);
                 });
                 menuTutorialUiRepo.maleFemaleClass.nameSubmitBtn.onClick.AddListener(() =>
                 {

@@ -149,8 +149,10 @@ public class OptionsModuleManager : TapOnScrollViewBase
             optionsModuleRepo.gameModuleClass.gameModes[1].infoBtn.onClick.AddListener(() =>
                 ChangeInfoState(1, 2));
 
-            // Only mode 1 blocks raycasts here; mode 0 loads with the same scene call but leaves
-            // the panel clickable during the fade.
+            // Both modes block raycasts here, so the panel takes no tap during the fade.
+            optionsModuleRepo.gameModuleClass.gameModes[0].modeBtn.onClick.AddListener(() =>
+                canvasGroup.blocksRaycasts = false
+            );
             optionsModuleRepo.gameModuleClass.gameModes[1].modeBtn.onClick.AddListener(() =>
                 canvasGroup.blocksRaycasts = false
             );

@@ -158,9 +158,9 @@ public class PlayerSensDatas : MonoBehaviour {
             // runs in other scenes.
             if (SceneController.GetSceneName() == SceneNames.TeamBuilder.ToString())
                 EventManager.instance.Invoke(TopicNames.UpdateTimeLeftRequest.ToString(), minutesToNextCharge, secondsToNextCharge);
-            // The refill is all at once to 1000 when the minutes component of the elapsed time
-            // reaches 2. There is no partial regeneration.
-            if (timePassed.Minutes >= 2) {
+            // The refill is all at once to 1000 when the elapsed time reaches 2 minutes. There is
+            // no partial regeneration.
+            if (timePassed.TotalMinutes >= 2) {
                 // The UI event is sent only when the value actually changes. It fires after the
                 // value and timestamp are updated, so listeners read the refilled state.
                 System.Action updateRechargeUI = null;

@@ -34,10 +34,11 @@ public class PresceneBuildManager : GeneralUIManager
     protected override void Awake()
     {
         base.Awake();
-        // A new-target request starts the build loop again without stopping a loop already
-        // running, so two build loops can run at once.
+        // A new-target request starts the build loop again, stopping a loop already running so
+        // that only one builds.
         EventManager.instance.AddListener(TopicNames.NewTargetRequest.ToString(), delegate
         {
+            StopCustomCoroutine(buildingCoro);
             buildingCoro = StartCoroutine(BuildingUDT());
         });
         EventManager.instance.AddListener(TopicNames.ClearingArDataset.ToString(), delegate

@@ -113,9 +113,10 @@ public class RaycastManager : MonoBehaviour
                         Debug.Log("End loop\n");
                     }        
                 }
-                // Skips a frame so the same press is not handled twice.
-                yield return null;
             }
+            // Skips a frame so the same press is not handled twice, also when the press hit
+            // nothing.
+            yield return null;
         }
     }
 }

@@ -137,7 +137,9 @@ public class TeamBuilderManager : GeneralUIManager {
 					                                                            Array.Find(localData.boxes[i].slotNumber[j].generalData.stats, delegate (Statistic stat) { return stat.name.Equals("totalHP");}).value;
 					teamBuilderRepo.listBoxes[i].slot[j].monster = localData.boxes[i].slotNumber[j];
 					teamBuilderRepo.listBoxes[i].slot[j].portrait.sprite = GetDiamonstSprite(localData.boxes[i].slotNumber[j]);
-					teamBuilderRepo.listBoxes[i].slot[j].monster.instanceData.experience = UnityEngine.Random.Range(0f, 1000f);
+					// Only a monster with no experience yet gets a value; a saved one is kept.
+					if (teamBuilderRepo.listBoxes[i].slot[j].monster.instanceData.experience == 0f)
+						teamBuilderRepo.listBoxes[i].slot[j].monster.instanceData.experience = UnityEngine.Random.Range(0f, 1000f);
 				}
 			}
 		}
@@ -155,7 +157,8 @@ public class TeamBuilderManager : GeneralUIManager {
 				teamBuilderRepo.currentTeam[i].monster = localData.currentTeam[i];
 				teamBuilderRepo.currentTeam[i].portrait.sprite = GetDiamonstSprite(localData.currentTeam[i]);
 				
-				teamBuilderRepo.currentTeam[i].monster.instanceData.experience = UnityEngine.Random.Range(0f, 1000f);
+				if (teamBuilderRepo.currentTeam[i].monster.instanceData.experience == 0f)
+					teamBuilderRepo.currentTeam[i].monster.instanceData.experience = UnityEngine.Random.Range(0f, 1000f);
 			}
 		}
 
@@ -294,7 +297,7 @@ public class TeamBuilderManager : GeneralUIManager {
 
 	/// <summary>
 	/// An empty slot leaves the current model and stats unchanged. Selecting a creature with the
-	/// same name as the current one does nothing.
+	/// same name as the current one keeps the model.
 	/// </summary>
 	private void CheckConditionOfSwapModel(MonsterData _selectedDiamonst) {
 
@@ -309,6 +312,9 @@ public class TeamBuilderManager : GeneralUIManager {
 		}
 		else {
 			if (debugMode) Debug.Log("Diamonst is the same\n"); 
+			// Another creature of the same species keeps the model but becomes the current one.
+			SetNewCurrentDiamonst(_selectedDiamonst);
+			ReadAndWriteStats();
 		}
 	}
 
@@ -549,6 +555,9 @@ public class TeamBuilderManager : GeneralUIManager {
 			teamBuilderRepo.moves[i].damage.text = GetMoveDamage(globalRepo.allMoves[(int)currentDiamonst.generalData.moves[i].move]);
 			teamBuilderRepo.moves[i].mana.text = globalRepo.allMoves[(int)currentDiamonst.generalData.moves[i].move].moveRepoData.manaCost.ToString();
 		}
+		// Rows past the creature's moves are cleared, so no previous creature's move stays shown.
+		for (int i = currentDiamonst.generalData.moves.Length; i < teamBuilderRepo.moves.Length; i++)
+			teamBuilderRepo.moves[i].name.text = teamBuilderRepo.moves[i].damage.text = teamBuilderRepo.moves[i].mana.text = string.Empty;
 
 		teamBuilderRepo.type.text = currentDiamonst.generalData.info.firstType.ToString();
 		

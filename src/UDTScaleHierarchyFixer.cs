@@ -112,7 +112,8 @@ public class UDTScaleHierarchyFixer : MonoBehaviour
 
     private void OnValidate()
     {
-        if (Application.isPlaying)
+        // References not yet assigned in the editor leave nothing to place.
+        if (Application.isPlaying || playerMonster == null || fightCenter == null)
             return;
 
 

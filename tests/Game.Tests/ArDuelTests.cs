@@ -77,6 +77,7 @@ public class ArDuelTests
         Assert.Equal(0f, Alpha(Tuto.TrimEnd('/')));
         Assert.False(GameRun.Player.localData.gameState.firstTimeAR);
         Assert.Equal(1f, Alpha(Prescene.TrimEnd('/')));
+        Assert.Equal(1f, Alpha(Main + "SliderModule"));
 
         BattleRepo repo = ToChoice();
         Assert.Equal(0f, Alpha(Prescene.TrimEnd('/')));
@@ -192,7 +193,9 @@ public class ArDuelTests
         Assert.Empty(Host.exceptions);
         BattleRepo repo = ToChoice();
         Image timeBar = repo.uIButtons.centralButton.timeBar;
-        GameRun.Input("click " + Main + "OptionsModule/labelButton", "wait 1", "click " + Options + "newTargetBtn", "quality none", "wait 0.5");
+        // Tapped twice: one capture loop still runs.
+        GameRun.Input("click " + Main + "OptionsModule/labelButton", "wait 1", "click " + Options + "newTargetBtn", "click " + Options + "newTargetBtn",
+            "quality none", "wait 0.5");
         Transform parked = GameRun.Get<Transform>(Main.TrimEnd('/'));
         Assert.Equal(parked, repo.player.diamonst.transform.parent);
         Assert.Equal(parked, repo.enemy.diamonst.transform.parent);
@@ -214,6 +217,8 @@ public class ArDuelTests
         Assert.Equal(Vector3.zero, repo.player.diamonst.transform.localPosition);
         GameRun.Input("wait 0.5");
         Assert.True(timeBar.fillAmount < frozen);
+        GameRun.Input("wait 2.5");
+        Assert.Null(Host.Find("UserDefinedTarget-3"));
         Assert.Empty(Host.exceptions);
     }
     #endregion

@@ -252,6 +252,13 @@ public class DuelTests
             Assert.Contains("Ada: KUROKAGE, use SONICPUNCH!", said);
             Assert.Equal(playerFaster, said[0] == "Ada: KUROKAGE, use SONICPUNCH!");
         }
+
+        // The enemy's strongest move, SpearAttack, adds its speed 5: 50 + 5 beats 53.
+        ToLoading(Save(Monster(MonsterNames.Bulkrab, m => Stat(m, "speed", 53))), 1);
+        Foes(Monster(MonsterNames.Kurokage, m => Stat(m, "speed", 50)));
+        BattleRepo duel = ToChoice();
+        duel.settings.enemyAI.intelligence = 100;
+        Assert.Equal(new[] { "James: KUROKAGE, use SPEARATTACK!", "BULKRAB skipped the turn!" }, Turn(duel).Take(2));
     }
 
     [Fact]
@@ -379,6 +386,19 @@ public class DuelTests
     }
 
     [Fact]
+    public void AnAbilityActsOnAMonsterSentInLater()
+    {
+        // Thourus's Resilience raises its defences below 40% HP, at the turn after it comes in.
+        ToLoading(Save(Monster(MonsterNames.Kurokage), Monster(MonsterNames.Thourus, m => m.instanceData.currentHP = 50)), 6);
+        Foes(Monster(MonsterNames.Bulkrab, m => { Stat(m, "totalMana", 0); Stat(m, "manaPerTurn", 0); }));
+        BattleRepo repo = ToChoice();
+        GameRun.Input("click " + Slot + "1/infoPanel/hitbox", "wait 0.5", "click " + Slot + "1/replacePanel/yesHitbox");
+        Until(() => Choosing(repo), 60f);
+        Turn(repo);
+        Assert.Equal(new[] { "+1", "+1" }, new[] { repo.player.diamonstPanel.buffStats[1].text, repo.player.diamonstPanel.buffStats[3].text });
+    }
+
+    [Fact]
     public void TheEnemyAiSwapsAttacksOrSkipsByItsIntelligence()
     {
         ToLoading(Save(Sure(MonsterNames.Bulkrab), Monster(MonsterNames.Kitsu)), 8);
@@ -400,6 +420,28 @@ public class DuelTests
         Foes(Monster(MonsterNames.Thourus, m => Stat(m, "totalMana", 15)));
         repo = ToChoice();
         Assert.Contains("THOURUS skipped the turn!", Turn(repo));
+
+        // Against a monster in danger the moves after the strongest get their shares too: Kitsu's
+        // middle one of three, Magmageddon's two middle ones of four.
+        foreach ((MonsterNames name, string[] middle) in new[] { (MonsterNames.Kitsu, new[] { "BITE" }), (MonsterNames.Magmageddon, new[] { "FIREBLAST", "FLAMETHROWER" }) })
+        {
+            ToLoading(Save(Huge(MonsterNames.Bulkrab, m => { m.instanceData.currentHP = 8000; m.instanceData.ability = Ability.Immunity; })), 8);
+            Foes(Monster(name, m => Stat(m, "totalMana", 1000)));
+            repo = ToChoice();
+            repo.settings.enemyAI.intelligence = 60;
+            List<string> used = new List<string>();
+            for (int turn = 0; turn < 30 && !middle.All(move => used.Contains("James: " + name.ToString().ToUpper() + ", use " + move + "!")); turn++)
+                used.AddRange(Turn(repo));
+            Assert.All(middle, move => Assert.Contains("James: " + name.ToString().ToUpper() + ", use " + move + "!", used));
+        }
+
+        // Kurokage's PowerUp, chosen before it faints, costs Bulkrab coming in after it nothing.
+        ToLoading(Save(Sure(MonsterNames.Magmageddon)), 8);
+        Foes(Monster(MonsterNames.Kurokage, m => Stat(m, "totalHP", 1)), Monster(MonsterNames.Bulkrab));
+        repo = ToChoice();
+        repo.settings.enemyAI.intelligence = 0;
+        Assert.Contains("James: Go BULKRAB!", Turn(repo, 3));
+        Assert.Equal(75 + 10, repo.enemy.diamonst.data.instanceData.currentMana);
     }
 
     [Fact]
@@ -466,23 +508,23 @@ public class DuelTests
         Foes(Monster(MonsterNames.Kitsu));
         BattleRepo repo = ToChoice();
         BattleRepo.GestureFeedback feedback = repo.gestureFeedback;
-        List<string> circle = new List<string> { "wait 0.5", "press " + Gestures + "Circle/collider0" };
-        for (int i = 1; i <= 11; i++)
-            circle.Add("move " + Gestures + "Circle/collider" + i % 4);
-        circle.Add("release");
+        // Three loops of the four colliders, from _start.
+        Func<int, string[]> circle = _start => new[] { "wait 0.5", "press " + Gestures + "Circle/collider" + _start }
+            .Concat(Enumerable.Range(_start + 1, 11).Select(i => "move " + Gestures + "Circle/collider" + i % 4)).Append("release").ToArray();
 
         bool success = false, fail = false;
         Action seen = () => { success |= feedback.successPanel.alpha > 0f; fail |= feedback.failPanel.alpha > 0f; };
         Confirm(0);
-        GameRun.Input(circle.ToArray());
+        GameRun.Input(circle(2));
         Until(() => Choosing(repo), 60f, seen);
         Assert.True(success && !fail);
         Assert.Equal("Critic", feedback.bonusStat.text);
         Assert.Equal(1f, GameRun.Get<Image>(Gestures + "Circle/loadingImage").fillAmount);
 
+        // A second trace, from another collider.
         success = false;
         Confirm(2);
-        GameRun.Input(circle.ToArray());
+        GameRun.Input(circle(1));
         Until(() => Choosing(repo), 60f, seen);
         Assert.True(success && !fail);
         Assert.Equal("Speed", feedback.bonusStat.text);
