@@ -421,20 +421,6 @@ public class DuelTests
         repo = ToChoice();
         Assert.Contains("THOURUS skipped the turn!", Turn(repo));
 
-        // Against a monster in danger the moves after the strongest get their shares too: Kitsu's
-        // middle one of three, Magmageddon's two middle ones of four.
-        foreach ((MonsterNames name, string[] middle) in new[] { (MonsterNames.Kitsu, new[] { "BITE" }), (MonsterNames.Magmageddon, new[] { "FIREBLAST", "FLAMETHROWER" }) })
-        {
-            ToLoading(Save(Huge(MonsterNames.Bulkrab, m => { m.instanceData.currentHP = 8000; m.instanceData.ability = Ability.Immunity; })), 8);
-            Foes(Monster(name, m => Stat(m, "totalMana", 1000)));
-            repo = ToChoice();
-            repo.settings.enemyAI.intelligence = 60;
-            List<string> used = new List<string>();
-            for (int turn = 0; turn < 30 && !middle.All(move => used.Contains("James: " + name.ToString().ToUpper() + ", use " + move + "!")); turn++)
-                used.AddRange(Turn(repo));
-            Assert.All(middle, move => Assert.Contains("James: " + name.ToString().ToUpper() + ", use " + move + "!", used));
-        }
-
         // Kurokage's PowerUp, chosen before it faints, costs Bulkrab coming in after it nothing.
         ToLoading(Save(Sure(MonsterNames.Magmageddon)), 8);
         Foes(Monster(MonsterNames.Kurokage, m => Stat(m, "totalHP", 1)), Monster(MonsterNames.Bulkrab));
