@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -99,7 +100,7 @@ public class CareTests
         Assert.NotNull(kitsu.GetComponent<BoxCollider>());
         Assert.Equal(Rotatable.RotationType.Smooth, kitsu.GetComponent<Rotatable>().rotation);
         // A tap over nothing lets the frame end.
-        Assert.True(System.Threading.Tasks.Task.Run(() => Tap("Canvas")).Wait(10000), "a tap over nothing froze the game");
+        Assert.True(Task.Run(() => Tap("Canvas")).Wait(10000), "a tap over nothing froze the game");
 
         GameRun.Input("press DiamonstCareRepo/player/Kitsu", "wait 0.2", "move Canvas/OptionsModule", "wait 0.2", "release", "wait 0.3");
         Assert.NotEqual(Quaternion.identity, kitsu.transform.localRotation);
