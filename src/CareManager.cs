@@ -55,7 +55,7 @@ public class CareManager : GeneralUIManager {
 		// this, so it becomes the last child for the next swap.
 		GameObject.Destroy(player.transform.GetChild(player.transform.childCount-1).gameObject);
 		
-		Transform newModel=(GameObject.Instantiate(globalRepo.allMonster[diamonstToSpawnID].myModel) as GameObject).transform;
+		Transform newModel=GameObject.Instantiate(globalRepo.allMonster[diamonstToSpawnID].myModel).transform;
 		// Removes the suffix so the name matches the prefab.
 		newModel.name=newModel.name.Replace("(Clone)",string.Empty);	
 		newModel.SetParent(player.transform);

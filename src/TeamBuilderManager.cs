@@ -335,7 +335,7 @@ public class TeamBuilderManager : GeneralUIManager {
 		}
 		
 		// baseId is used directly as an index into globalRepo.allMonster.
-		Transform selectDiamonst = (Instantiate(globalRepo.allMonster[_selectedDiamonstID].myModel) as GameObject).transform;
+		Transform selectDiamonst = Instantiate(globalRepo.allMonster[_selectedDiamonstID].myModel).transform;
 
 		selectDiamonst.SetParent(teamBuilderRepo.selectedDiamonst);
 		// The model is placed 1.6 units above its parent, with its rotation reset, and scaled by
@@ -575,7 +575,7 @@ public class TeamBuilderManager : GeneralUIManager {
 		teamBuilderRepo.stats[9].value.text = Array.Find(currentDiamonst.generalData.stats, delegate (Statistic stat) { return stat.name.Equals("manaPerTurn");}).value.ToString();
 
 		teamBuilderRepo.infoDiamonst.id.text = currentDiamonst.instanceData.instanceId;
-		teamBuilderRepo.infoDiamonst.exp.fillAmount = (float) currentDiamonst.instanceData.experience / 1000f;
+		teamBuilderRepo.infoDiamonst.exp.fillAmount = currentDiamonst.instanceData.experience / 1000f;
 		teamBuilderRepo.infoDiamonst.description.text = currentDiamonst.generalData.info.description;
 		teamBuilderRepo.infoDiamonst.trainer.text = localData.playerName;
 		

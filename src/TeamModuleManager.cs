@@ -94,7 +94,7 @@ public class TeamModuleManager: TapOnScrollViewBase
             {
                 teamModuleRepo.diamonsts[i].infoPanel.name.text = monsters[i].monsterName.ToString();
                 // Health fill is currentHP over the "totalHP" stat: 30 of 120 HP gives 0.25.
-                teamModuleRepo.diamonsts[i].infoPanel.lifeBar.fillAmount = Mathf.InverseLerp(0, (float)Array.Find(monsters[i].generalData.stats, stat => stat.name.Equals("totalHP")).value, monsters[i].instanceData.currentHP);
+                teamModuleRepo.diamonsts[i].infoPanel.lifeBar.fillAmount = Mathf.InverseLerp(0, Array.Find(monsters[i].generalData.stats, stat => stat.name.Equals("totalHP")).value, monsters[i].instanceData.currentHP);
                 teamModuleRepo.diamonsts[i].infoPanel.expBar.fillAmount= 1;
                 teamModuleRepo.diamonsts[i].infoPanel.expBar.color = Color.gray;
                 teamModuleRepo.diamonsts[i].infoPanel.icon.sprite = GetDiamonstSprite(monsters[i]);
@@ -133,7 +133,7 @@ public class TeamModuleManager: TapOnScrollViewBase
         {
             if (monsters[i].monsterName != MonsterNames.None)
             {
-                teamModuleRepo.diamonsts[i].infoPanel.lifeBar.fillAmount = Mathf.InverseLerp(0, (float)Array.Find(monsters[i].generalData.stats, stat => stat.name.Equals("totalHP")).value, monsters[i].instanceData.currentHP);
+                teamModuleRepo.diamonsts[i].infoPanel.lifeBar.fillAmount = Mathf.InverseLerp(0, Array.Find(monsters[i].generalData.stats, stat => stat.name.Equals("totalHP")).value, monsters[i].instanceData.currentHP);
 
                 if (monsters[i].instanceData.currentHP == 0)
                 {
