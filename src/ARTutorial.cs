@@ -177,8 +177,7 @@ public class ARTutorial : GeneralUIManager {
     //Move an object from a position to another over N secondws
     //_timeNeeded parametres needs to be greater than 0
     public Coroutine Move3dObject(GameObject _objToMove, GameObject _whereToMove, float _timeNeeded = 0) {
-        Coroutine coroCaller = StartCoroutine(ObjMoving(_objToMove, _whereToMove, _timeNeeded));
-        return coroCaller;
+        return StartCoroutine(ObjMoving(_objToMove, _whereToMove, _timeNeeded));
     }
 
     /// <summary>
@@ -211,8 +210,7 @@ public class ARTutorial : GeneralUIManager {
 
     //Alternate sprites of a given gameObject in an array
     public Coroutine AlternateSprites(SpriteRenderer _targetRenderer, float _timeInterval, Sprite[] _sprites) {
-        Coroutine coroCaller = StartCoroutine(SpriteToggle(_targetRenderer, _timeInterval, _sprites));
-        return coroCaller;
+        return StartCoroutine(SpriteToggle(_targetRenderer, _timeInterval, _sprites));
     }
 
     /// <summary>

@@ -1661,8 +1661,7 @@ public class BattleManager : GeneralUIManager
                 List<int> listFiltered = indexList.Where(diamonstIndex => indexesOfAliveDiamonsts.Contains(diamonstIndex)).ToList();
                 if (listFiltered.Count > 0)
                 {
-                    int nRandom2 = Random.Range(0, listFiltered.Count);
-                    int indexOfSubstitionDiamonst = listFiltered[nRandom2];
+                    int indexOfSubstitionDiamonst = listFiltered[Random.Range(0, listFiltered.Count)];
 
                     MonsterData newMonster = enemyData.currentTeam[indexOfSubstitionDiamonst];
 

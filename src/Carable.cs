@@ -80,7 +80,6 @@ public class Carable : MonoBehaviour
     private IEnumerator PlayCareAnimation()
     {
         animator.Play(nameAnim.ToString());
-        AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
         // Waits for the clip whose name matches the state name; if no clip has that name,
         // Array.Find returns null and .length throws.
         yield return new WaitForSeconds(Array.Find<AnimationClip>(animator.runtimeAnimatorController.animationClips, x => x.name == nameAnim.ToString()).length);

@@ -43,9 +43,7 @@ public class EffectivenessTable : MonoBehaviour
     public float GetRelationshipMultiplier(ElementalType _firstDiamonst, ElementalType _secondDiamonst)
     {
         CombinationClass firstDiamonst = combinationList.Find(type => type.typeName.Equals(_firstDiamonst.ToString()));
-        Combination secondDiamonst = Array.Find(firstDiamonst.vS, secondType => secondType.type.Equals(_secondDiamonst));
-
-        return secondDiamonst.multiplier;
+        return Array.Find(firstDiamonst.vS, secondType => secondType.type.Equals(_secondDiamonst)).multiplier;
     }
 
     [Serializable]

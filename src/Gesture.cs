@@ -280,9 +280,6 @@ public class Gesture : MonoBehaviour
         // The raw screen position is used as a 2D ray origin, so the colliders must sit in
         // screen-space units.
         RaycastHit2D initialHit = Physics2D.Raycast(Input.mousePosition, Camera.main.transform.forward);
-        Vector3 correctPosition = new Vector3(Input.mousePosition.x,
-            Input.mousePosition.y,
-            Camera.main.nearClipPlane);
 
         int index = 0; // By default, I have the first Gesture Triggered
         if (initialHit && initialHit.collider.GetComponent<GestureCollider>())
@@ -322,8 +319,7 @@ public class Gesture : MonoBehaviour
         // Going to save all distances between touch and each object
         for (int i = 0; i < gestureColliders.Count; i++)
         {
-            float distance = Vector3.Distance(_touchPosition, gestureColliders[i].transform.position);
-            distances[i] = distance;
+            distances[i] = Vector3.Distance(_touchPosition, gestureColliders[i].transform.position);
         }
 
         // Takes the two nearest colliders and returns the later of them, so the trace heads
