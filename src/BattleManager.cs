@@ -709,7 +709,7 @@ public class BattleManager : GeneralUIManager
 
             int playerPrecision = System.Array.Find(battleRepo.player.diamonst.data.generalData.stats, (stat) => stat.name.Equals("accuracy")).value;
             int enemyElusivity = System.Array.Find(battleRepo.enemy.diamonst.data.generalData.stats, (stat) => stat.name.Equals("elusivity")).value;
-            float buffMultiplierAccuracy = multiplierBuff[buffLevelPlayer[5]];
+            float buffMultiplierAccuracy = multiplierBuff[buffLevelPlayer[(int) Stat.Accuracy]];
             // Hit chance in percent. For example accuracy 80 at neutral buff, move precision 20
             // and elusivity 10 give 90. The roll is 0..100 inclusive and hits when at most that
             // value, so 100 or more always hits.
@@ -749,8 +749,8 @@ public class BattleManager : GeneralUIManager
                 int playerAttack = System.Array.Find(battleRepo.player.diamonst.data.generalData.stats,
                     (stat) => stat.name.Equals(_move.effects.physical.active ? "physicalAttack" : "elementalAttack")).value;
 
-                float buffMultiplierAttack = _move.effects.physical.active ? multiplierBuff[buffLevelPlayer[0]] : multiplierBuff[buffLevelPlayer[2]];
-                float buffMultiplierDefense = _move.effects.physical.active ? multiplierBuff[buffLevelEnemy[1]] : multiplierBuff[buffLevelEnemy[3]];
+                float buffMultiplierAttack = _move.effects.physical.active ? multiplierBuff[buffLevelPlayer[(int) Stat.PhysicalAttack]] : multiplierBuff[buffLevelPlayer[(int) Stat.ElementalAttack]];
+                float buffMultiplierDefense = _move.effects.physical.active ? multiplierBuff[buffLevelEnemy[(int) Stat.PhysicalDefense]] : multiplierBuff[buffLevelEnemy[(int) Stat.ElementalDefense]];
 
                 if (debugMode) print("Attack player: " + playerAttack + "\n");
 
@@ -1115,7 +1115,7 @@ public class BattleManager : GeneralUIManager
 
             int enemyPrecision = System.Array.Find(battleRepo.enemy.diamonst.data.generalData.stats, (stat) => stat.name.Equals("accuracy")).value;
             int playerElusivity = System.Array.Find(battleRepo.player.diamonst.data.generalData.stats, (stat) => stat.name.Equals("elusivity")).value;
-            float buffMultiplierAccuracy = multiplierBuff[buffLevelEnemy[5]];
+            float buffMultiplierAccuracy = multiplierBuff[buffLevelEnemy[(int) Stat.Accuracy]];
             // The opponent gets a flat +20 to hit. For example 70 + 10 − 15 + 20 = 85.
             int totalAccuracy = Mathf.RoundToInt(enemyPrecision * buffMultiplierAccuracy + _move.precision - playerElusivity) + 20;
             if (debugMode)
@@ -1152,8 +1152,8 @@ public class BattleManager : GeneralUIManager
                 int enemyAttack = System.Array.Find(battleRepo.enemy.diamonst.data.generalData.stats,
                     (stat) => stat.name.Equals(_move.effects.physical.active ? "physicalAttack" : "elementalAttack")).value;
 
-                float buffMultiplierAttack = _move.effects.physical.active ? multiplierBuff[buffLevelEnemy[0]] : multiplierBuff[buffLevelEnemy[2]];
-                float buffMultiplierDefense = _move.effects.physical.active ? multiplierBuff[buffLevelPlayer[1]] : multiplierBuff[buffLevelPlayer[3]];
+                float buffMultiplierAttack = _move.effects.physical.active ? multiplierBuff[buffLevelEnemy[(int) Stat.PhysicalAttack]] : multiplierBuff[buffLevelEnemy[(int) Stat.ElementalAttack]];
+                float buffMultiplierDefense = _move.effects.physical.active ? multiplierBuff[buffLevelPlayer[(int) Stat.PhysicalDefense]] : multiplierBuff[buffLevelPlayer[(int) Stat.ElementalDefense]];
 
                 if (debugMode) print("Enemy attack: " + enemyAttack + "\n");
 
@@ -2292,8 +2292,8 @@ public class BattleManager : GeneralUIManager
         
         yield return new WaitForSeconds(1f);
 
-        float speedMultiplier_player = multiplierBuff[buffLevelPlayer[4]];
-        float speedMultiplier_enemy = multiplierBuff[buffLevelEnemy[4]];
+        float speedMultiplier_player = multiplierBuff[buffLevelPlayer[(int) Stat.BaseSpeed]];
+        float speedMultiplier_enemy = multiplierBuff[buffLevelEnemy[(int) Stat.BaseSpeed]];
 
         // Speed equals stat × speed stage + move speed + extra speed. For example 60 × 1.25 + 10 +
         // 0 = 85.
