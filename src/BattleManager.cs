@@ -1637,7 +1637,7 @@ public class BattleManager : GeneralUIManager
                 for (int i = 0; i < typeMultipliers.Length; i++)
                 {
                     // Collects every slot tied for the best multiplier.
-                    if (System.Math.Abs(typeMultipliers[i] - maxMultiplier) < FADEOUT)
+                    if (System.Math.Abs(typeMultipliers[i] - maxMultiplier) < 0.1f)
                     {
                         indexList.Add(i);
                     }

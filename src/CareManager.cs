@@ -65,7 +65,7 @@ public class CareManager : GeneralUIManager {
 		}
 		newModel.gameObject.AddComponent<Carable>();
 		BoxCollider coll=newModel.gameObject.AddComponent<BoxCollider>();
-		coll.size=new Vector3(FADEOUT,FADEOUT,FADEOUT);
+		coll.size=new Vector3(0.1f,0.1f,0.1f);
 		coll.center=new Vector3(0f,0.05f,0f);
 		if (gameObject.scene.name==SceneNames.DiamonstCareVM.ToString()) {
 			newModel.gameObject.AddComponent<Rotatable>();

@@ -626,7 +626,7 @@ public class TeamBuilderManager : GeneralUIManager {
 	/// detail is open. The close button listeners restore each of these.
 	/// </summary>
 	private void SetCurrentMovePanel() {
-		teamBuilderRepo.currentMove.panelBehind.alpha = FADEOUT;
+		teamBuilderRepo.currentMove.panelBehind.alpha = 0.1f;
 		teamBuilderRepo.currentMove.panelBehind.blocksRaycasts = false;
 		teamBuilderRepo.currentMove.labelCanvasGroup.blocksRaycasts = false;
 		teamBuilderRepo.currentMove.teamCanvasGroup.blocksRaycasts = false;
