@@ -700,12 +700,12 @@ public class BattleManager : GeneralUIManager
             yield return CustomLibrary.UtilitiesUi.instance.ObjectActivation(battleRepo.bottomPanelAttack.transform.parent.GetComponent<CanvasGroup>(), FADEIN, 2.5f, FADEOUT);
             yield return new WaitForSeconds(0.5f);
 
-            ElementalType enemyDiamonst = battleRepo.enemy.diamonst.data.generalData.info.firstType;
+            ElementalType enemyType = battleRepo.enemy.diamonst.data.generalData.info.firstType;
             // Normal type moves always use multiplier 1. Other types ask for the relationship
             // against the target's first type only.
             float multiplierType = _move.type.Equals(ElementalType.Normal)
                 ? 1
-                : EventManager.instance.InvokeFuncPred<float, ElementalType, ElementalType>(TopicNames.GetRelationshipMultiplier.ToString(), _move.type, enemyDiamonst);
+                : EventManager.instance.InvokeFuncPred<float, ElementalType, ElementalType>(TopicNames.GetRelationshipMultiplier.ToString(), _move.type, enemyType);
 
             int playerPrecision = System.Array.Find(battleRepo.player.diamonst.data.generalData.stats, (stat) => stat.name.Equals("accuracy")).value;
             int enemyElusivity = System.Array.Find(battleRepo.enemy.diamonst.data.generalData.stats, (stat) => stat.name.Equals("elusivity")).value;
@@ -1010,9 +1010,9 @@ public class BattleManager : GeneralUIManager
                 {
                     // buffLevel is negative here, so this is the resulting level. For example 2 +
                     // (−1) = 1, which applies, while 0 + (−1) = −1 clamps to 0.
-                    int differenceMaxAndCurrentBuff = buffLevelEnemy[statIndex] + _move.effects.buffDebuff.buffLevel;
+                    int resultingBuffLevel = buffLevelEnemy[statIndex] + _move.effects.buffDebuff.buffLevel;
 
-                    if (differenceMaxAndCurrentBuff >= 0)
+                    if (resultingBuffLevel >= 0)
                     {
                         buffLevelEnemy[statIndex] += _move.effects.buffDebuff.buffLevel;
                         battleRepo.generalUI.buffDebuffOnEnemy.message.text = battleRepo.enemy.diamonst.data.monsterName + "'s " +
@@ -1108,10 +1108,10 @@ public class BattleManager : GeneralUIManager
             yield return CustomLibrary.UtilitiesUi.instance.ObjectActivation(battleRepo.bottomPanelAttack.transform.parent.GetComponent<CanvasGroup>(), FADEIN, 2.5f, FADEOUT);
             yield return new WaitForSeconds(0.5f);
 
-            ElementalType playerDiamonst = battleRepo.player.diamonst.data.generalData.info.firstType;
+            ElementalType playerType = battleRepo.player.diamonst.data.generalData.info.firstType;
             float multiplierType = _move.type.Equals(ElementalType.Normal)
                 ? 1
-                : EventManager.instance.InvokeFuncPred<float, ElementalType, ElementalType>(TopicNames.GetRelationshipMultiplier.ToString(), _move.type, playerDiamonst);
+                : EventManager.instance.InvokeFuncPred<float, ElementalType, ElementalType>(TopicNames.GetRelationshipMultiplier.ToString(), _move.type, playerType);
 
             int enemyPrecision = System.Array.Find(battleRepo.enemy.diamonst.data.generalData.stats, (stat) => stat.name.Equals("accuracy")).value;
             int playerElusivity = System.Array.Find(battleRepo.player.diamonst.data.generalData.stats, (stat) => stat.name.Equals("elusivity")).value;
@@ -1332,9 +1332,9 @@ public class BattleManager : GeneralUIManager
                     int nRandom = Random.Range(0, 101);
                     if (nRandom < _move.effects.buffDebuff.rate)
                     {
-                        int differenceMaxAndCurrentBuff = buffLevelPlayer[statIndex] + _move.effects.buffDebuff.buffLevel;
+                        int resultingBuffLevel = buffLevelPlayer[statIndex] + _move.effects.buffDebuff.buffLevel;
 
-                        if (differenceMaxAndCurrentBuff >= 0)
+                        if (resultingBuffLevel >= 0)
                         {
                             buffLevelPlayer[statIndex] += _move.effects.buffDebuff.buffLevel;
                             battleRepo.generalUI.buffDebuffOnPlayer.message.text = battleRepo.player.diamonst.data.monsterName + "'s " +
@@ -1645,15 +1645,15 @@ public class BattleManager : GeneralUIManager
 
                 if (debugMode)
                 {
-                    string ttt = "Multipliers is: ";
+                    string multipliersLog = "Multipliers is: ";
 
                     for (int i = 0; i < typeMultipliers.Length; i++)
                     {
-                        ttt += typeMultipliers[i] + (i != typeMultipliers.Length - 1 ? ", " : "\n");
+                        multipliersLog += typeMultipliers[i] + (i != typeMultipliers.Length - 1 ? ", " : "\n");
                     }
 
-                    ttt = indexList.Where((t, i) => !i.Equals(indexList.Count)).Aggregate(ttt + "Indexes of max multiplier: ", (current, t) => current + (t + ", "));
-                    Debug.Log(ttt);
+                    multipliersLog = indexList.Where((t, i) => !i.Equals(indexList.Count)).Aggregate(multipliersLog + "Indexes of max multiplier: ", (current, t) => current + (t + ", "));
+                    Debug.Log(multipliersLog);
                 }
 
                 // Only alive slots can be swapped in. If none are alive the decision falls through
@@ -2674,8 +2674,8 @@ public class BattleManager : GeneralUIManager
     /// </summary>
     IEnumerator GesturePhaseCO(MoveStats _nextMove)
     {
-        int probability = Random.Range(0, 101);
-        if (probability <= _nextMove.gestureProbability)
+        int nRandom = Random.Range(0, 101);
+        if (nRandom <= _nextMove.gestureProbability)
         {
             EventManager.instance.Invoke<string>(TopicNames.StartGesture.ToString(), _nextMove.gesture.ToString());
 
