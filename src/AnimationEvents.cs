@@ -52,14 +52,14 @@ public class AnimationEvents : MonoBehaviour {
             // offsetForEnemy under this monster stands in and is destroyed after 2 seconds.
             if (battleRepo == null)
             {
-                GameObject spawPoint = new GameObject();
-                Transform spawnPointTransform = spawPoint.GetComponent<Transform>();
+                GameObject spawnPoint = new GameObject();
+                Transform spawnPointTransform = spawnPoint.GetComponent<Transform>();
                 spawnPointTransform.position = spawnPointTransform.position + offsetForEnemy;
                 // worldPositionStays is false, so the offset becomes a local offset from this
                 // monster.
                 spawnPointTransform.SetParent(myTransform, false);
                 Instantiate(particle, spawnPointTransform);
-                Destroy(spawPoint, 2f);
+                Destroy(spawnPoint, 2f);
             }
             else if (myData == battleRepo.player.diamonst)
             {

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class Clickable : CustomBehaviour
 {
-    public override void BehaviourLogic(bool _value)
+    public override void BehaviourLogic(bool _debugMode)
     {
         return;
     }

@@ -5,5 +5,5 @@ using UnityEngine;
 /// </summary>
 public abstract class CustomBehaviour : MonoBehaviour
 {
-    public abstract void BehaviourLogic(bool _value);
+    public abstract void BehaviourLogic(bool _debugMode);
 }

@@ -44,26 +44,26 @@ public class FeedbackTutoManager : GeneralUIManager
             UtilitiesUi.instance.ObjectDeActivation(feedbackTutoRepo.handCanvasGroup, 0, FADEOUT);
             UtilitiesUi.instance.ObjectScalingOut(feedbackTutoRepo.handCanvasGroup.gameObject, 0, SCALEOUT);
         });
-        // The value a indexes handPositions and must be in range. The hand is reparented to that
-        // anchor and scaled to 1.5, so it follows the anchor afterwards.
-        EventManager.instance.AddListener<int>(TopicNames.HandMoveTo.ToString(), delegate (int a)
+        // The value _position indexes handPositions and must be in range. The hand is reparented to
+        // that anchor and scaled to 1.5, so it follows the anchor afterwards.
+        EventManager.instance.AddListener<int>(TopicNames.HandMoveTo.ToString(), delegate (int _position)
         {
             if (moveByToCoro != null) StopCoroutine(moveByToCoro);
             if (blinkingScaleCoro != null) UtilitiesUi.instance.StopUiCoroutine(blinkingScaleCoro);
-            UtilitiesUi.instance.ObjectMoving(feedbackTutoRepo.handImage.gameObject, feedbackTutoRepo.handPositions[a], 0);
-            feedbackTutoRepo.handImage.gameObject.transform.SetParent(feedbackTutoRepo.handPositions[a].transform);
+            UtilitiesUi.instance.ObjectMoving(feedbackTutoRepo.handImage.gameObject, feedbackTutoRepo.handPositions[_position], 0);
+            feedbackTutoRepo.handImage.gameObject.transform.SetParent(feedbackTutoRepo.handPositions[_position].transform);
             feedbackTutoRepo.handImage.gameObject.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
             UtilitiesUi.instance.ObjectActivation(feedbackTutoRepo.handCanvasGroup, FADEIN);
             UtilitiesUi.instance.ObjectScalingIn(feedbackTutoRepo.handCanvasGroup.gameObject, SCALEIN);
         });
-        // The hand moves back and forth between positions a and b until another hand event stops
-        // it.
-        EventManager.instance.AddListener<int, int>(TopicNames.HandMoveByTo.ToString(), delegate (int a,int b)
+        // The hand moves back and forth between positions _position1 and _position2 until another
+        // hand event stops it.
+        EventManager.instance.AddListener<int, int>(TopicNames.HandMoveByTo.ToString(), delegate (int _position1,int _position2)
         {
             if (moveByToCoro != null) StopCoroutine(moveByToCoro);
             if (blinkingScaleCoro != null) UtilitiesUi.instance.StopUiCoroutine(blinkingScaleCoro);
             
-            moveByToCoro = StartCoroutine(HandleMoveByToCO(a, b));
+            moveByToCoro = StartCoroutine(HandleMoveByToCO(_position1, _position2));
         });
 
     }

@@ -35,8 +35,8 @@ public abstract class GeneralUIManager : MonoBehaviour
 
     //registerSounds
     protected void RegisteringSounds(int _channel = 0, int _sound = 0,  params Button[] _butToRegister) {
-        foreach(Button b in _butToRegister) {
-            b.onClick.AddListener(delegate () { SoundManager.instance.PlaySound(_channel, _sound, false); });
+        foreach(Button button in _butToRegister) {
+            button.onClick.AddListener(delegate () { SoundManager.instance.PlaySound(_channel, _sound, false); });
         }
     }
 

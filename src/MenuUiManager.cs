@@ -200,9 +200,9 @@ public class MenuUiManager : GeneralUIManager
         
         // ColorBlock is a struct. It must be copied, edited and assigned back for the change to
         // take effect.
-        var tmp = menuTutorialUiRepo.maleFemaleClass.nameSubmitBtn.colors;
-        tmp.normalColor = Color.gray;
-        menuTutorialUiRepo.maleFemaleClass.nameSubmitBtn.colors = tmp;
+        var colorBlock = menuTutorialUiRepo.maleFemaleClass.nameSubmitBtn.colors;
+        colorBlock.normalColor = Color.gray;
+        menuTutorialUiRepo.maleFemaleClass.nameSubmitBtn.colors = colorBlock;
         
         menuTutorialUiRepo.maleFemaleClass.jamesSelectBtn.onClick.AddListener(() =>
         {

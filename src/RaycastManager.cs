@@ -37,10 +37,10 @@ public class RaycastManager : MonoBehaviour
                     if (customBehaviourComponent is Dragable dragableComponent)
                     {
                         isLongTap = true;
-                        float temp_timeLongTap = dragableComponent.timeLongPress;
-                        while (temp_timeLongTap > 0)
+                        float longPressTimeLeft = dragableComponent.timeLongPress;
+                        while (longPressTimeLeft > 0)
                         {
-                            temp_timeLongTap -= Time.deltaTime;
+                            longPressTimeLeft -= Time.deltaTime;
                             // The long press is cancelled by releasing, or by the pointer leaving
                             // every collider.
                             if (Input.GetMouseButtonUp(0) || !Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition)))
@@ -69,10 +69,10 @@ public class RaycastManager : MonoBehaviour
                     {
                         Rotatable rotatableComponent = customBehaviourComponent as Rotatable;
                         isLongTap = true;
-                        float temp_timeLongTap = rotatableComponent.timeLongPress;
-                        while (temp_timeLongTap > 0)
+                        float longPressTimeLeft = rotatableComponent.timeLongPress;
+                        while (longPressTimeLeft > 0)
                         {
-                            temp_timeLongTap -= Time.deltaTime;
+                            longPressTimeLeft -= Time.deltaTime;
                             if (Input.GetMouseButtonUp(0) || !Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition)))
                             {
                                 if (debugMode)

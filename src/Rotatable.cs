@@ -43,19 +43,19 @@ public class Rotatable : CustomBehaviour
             myCollider.center = new Vector3(0, 0.1f, 0);
         }
     }
-    public override void BehaviourLogic(bool _value)
+    public override void BehaviourLogic(bool _debugMode)
     {
-        StartCoroutine(BehaviourLogicCO(_value)); 
+        StartCoroutine(BehaviourLogicCO(_debugMode)); 
     }
     private IEnumerator BehaviourLogicCO(bool _debugMode)
     {
         Transform objectTransform = transform;
         Vector3 axis = EvaluateRotatableVector();
-        Space tempSpace = EvaluateRotatableSpace();
+        Space rotationSpace = EvaluateRotatableSpace();
 
         if (_debugMode)
         {
-            Debug.Log("Axis: " + axis + ", MySpace: " + tempSpace + "\n");
+            Debug.Log("Axis: " + axis + ", MySpace: " + rotationSpace + "\n");
             Debug.Log("Raycasted: YES\n");
             Debug.Log("Start Rotation\n");
         }
@@ -68,13 +68,13 @@ public class Rotatable : CustomBehaviour
             {
                 // In the editor rotation follows mouse X; on device it follows the first touch's
                 // normalized delta.
-                RotationFunction = () => objectTransform.Rotate(axis, -Input.GetAxis("Mouse X") * (speed * 1000) * Time.deltaTime, tempSpace);
+                RotationFunction = () => objectTransform.Rotate(axis, -Input.GetAxis("Mouse X") * (speed * 1000) * Time.deltaTime, rotationSpace);
             }
             else
             {
                 // The first frame of each touch rotates by 0 so the delta carried over from before
                 // the press is not applied.
-                RotationFunction = () => objectTransform.Rotate(axis, (firstTouch ? 0 : -Input.GetTouch(0).deltaPosition.normalized.x) * (speed * 240) * Time.deltaTime, tempSpace);
+                RotationFunction = () => objectTransform.Rotate(axis, (firstTouch ? 0 : -Input.GetTouch(0).deltaPosition.normalized.x) * (speed * 240) * Time.deltaTime, rotationSpace);
             }
         }
         else

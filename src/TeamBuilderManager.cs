@@ -487,13 +487,13 @@ public class TeamBuilderManager : GeneralUIManager {
 	/// all are full.
 	/// </summary>
 	private BoxRepo CheckBoxEmptySlots(int _boxToCheck) {
-		bool MonsterNoneNotFound = false;
+		bool emptySlotFound = false;
 
 		for (int j = 0; j < teamBuilderRepo.listBoxes[_boxToCheck].slot.Length; j++) {
-			if (teamBuilderRepo.listBoxes[_boxToCheck].slot[j].monster.monsterName == MonsterNames.None && !MonsterNoneNotFound) {
-				MonsterNoneNotFound = true;
+			if (teamBuilderRepo.listBoxes[_boxToCheck].slot[j].monster.monsterName == MonsterNames.None && !emptySlotFound) {
+				emptySlotFound = true;
 			}
-			else if (teamBuilderRepo.listBoxes[_boxToCheck].slot[j].monster.monsterName != MonsterNames.None && MonsterNoneNotFound) {
+			else if (teamBuilderRepo.listBoxes[_boxToCheck].slot[j].monster.monsterName != MonsterNames.None && emptySlotFound) {
 				return teamBuilderRepo.listBoxes[_boxToCheck].slot[j];
 			}
 		}
@@ -504,13 +504,13 @@ public class TeamBuilderManager : GeneralUIManager {
 	/// Does the same scan as CheckBoxEmptySlots, over the team slots.
 	/// </summary>
 	private BoxRepo CheckTeamEmptySlots() {
-		bool MonsterNoneNotFound = false;
+		bool emptySlotFound = false;
 
 		for (int j = 0; j < teamBuilderRepo.currentTeam.Length; j++) {
-			if (teamBuilderRepo.currentTeam[j].monster.monsterName == MonsterNames.None && !MonsterNoneNotFound) {
-				MonsterNoneNotFound = true;
+			if (teamBuilderRepo.currentTeam[j].monster.monsterName == MonsterNames.None && !emptySlotFound) {
+				emptySlotFound = true;
 			}
-			else if (teamBuilderRepo.currentTeam[j].monster.monsterName != MonsterNames.None && MonsterNoneNotFound) {
+			else if (teamBuilderRepo.currentTeam[j].monster.monsterName != MonsterNames.None && emptySlotFound) {
 				return teamBuilderRepo.currentTeam[j];
 			}
 		}
