@@ -48,13 +48,13 @@ public class UDTScaleHierarchyFixer : MonoBehaviour
                     placeHolderEnemy.SetActive(false);
             });
 
-            StartCoroutine(FixingHierarChyNameScale());
+            StartCoroutine(FixingHierarchyNameScale());
 
             StartCoroutine(CustomUpdate());
         }
     }
 
-    private IEnumerator FixingHierarChyNameScale()
+    private IEnumerator FixingHierarchyNameScale()
     {
         float time = 0;
 
