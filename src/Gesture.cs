@@ -286,12 +286,12 @@ public class Gesture : MonoBehaviour
         {
             index = gestureColliders.IndexOf(initialHit.collider.GetComponent<GestureCollider>());
             Debug.Log("Hit have a 'GestureCollider' component\n");
-            Debug.Log("Next box is: " + transform.GetChild(index).name + "\n");
+            Debug.Log("Next box is: " + gestureColliders[index].name + "\n");
         }
         else
         {
             index = IndexClosestBox(rawInput);
-            Debug.Log("Closest box is " + transform.GetChild(index).name + "\n");
+            Debug.Log("Closest box is " + gestureColliders[index].name + "\n");
         }
 
         // The list is rotated, not sorted: for 4 colliders and index 2 the order becomes 2, 3, 0,
